@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FileUtil
+{
+    public static string streamingAssetPath = Application.streamingAssetsPath + "/";
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class LaunchScene : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start () 
+    {
+        UIManager.OpenHomeScene(5, true, true);
+	}
+	
+	// Update is called once per frame
+	void Update () 
+    {
+	
+	}
+
+
+
+}

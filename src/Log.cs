@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Log
+{
+    static public void d(string msg)
+    {
+        Debug.Log(msg);
+    }
+
+    static public void e(string msg)
+    {
+        Debug.LogError(msg);
+    }
+}
