@@ -41,7 +41,7 @@ public abstract class ClickHandle : MonoBehaviour
         return false;
     }
 
-    protected virtual void ShowLock()
+    public virtual void ShowLock()
     {
         if (lockPrefab == null)
         {

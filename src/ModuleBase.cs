@@ -9,10 +9,10 @@ public class ModuleBase : MonoBehaviour {
 
     public ModuleBase() {
         shopSort = new Dictionary<string, int> {
-            { typeof(Module1_ClassicIceCream.ClassicIceCream).Name, 1 },
-            { typeof(Module4_MacornIceCream.MacaronIceCreamSandwich).Name, 2 },
-            { typeof(Module7_RoseIceCream.RoseIceCream).Name, 3 },
-            { typeof(Module10_UnicornSundaeIceCream.UnicornSundaeIceCream).Name, 4 }
+            { typeof(ClassicIceCream).Name, 1 },
+            { typeof(MacaronIceCreamSandwich).Name, 2 },
+            { typeof(RoseIceCream).Name, 3 },
+            { typeof(UnicornSundaeIceCream).Name, 4 }
         };
     }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using SUPERCharacter;
 using Random = UnityEngine.Random;
 
 public class Serve : StepBase

@@ -5,12 +5,13 @@
  */
 using UnityEngine;
 using UnityEngine.Events;
+using DG.Tweening;
 
 public class SpriteMaskTweener : MonoBehaviour
 {
     public float tweenTime = 1f;
     public float tweenDelay = 0f;
-    public SpriteMask mask;
+    public SpriteTextureRectMaskRotation mask;
     public Rect targetRect;
     public UnityEvent OnComplete = new UnityEvent();
 
@@ -18,7 +19,7 @@ public class SpriteMaskTweener : MonoBehaviour
     {
         if (mask == null)
         {
-            mask = GetComponent<SpriteMask>();
+            mask = GetComponent<SpriteTextureRectMaskRotation>();
         }
     }
 

@@ -12,7 +12,7 @@ public class SpriteTextureRectMaskTweener : MonoBehaviour {
 	public float tweenTime = 1;
 	public float tweenDelay = 0;
 
-	public SpriteTextureRectMask mask;
+	public SpriteTextureRectMaskRotation mask;
 
 	public UnityEvent OnComplete = new UnityEvent();
 
@@ -21,7 +21,7 @@ public class SpriteTextureRectMaskTweener : MonoBehaviour {
 		// Falls back to a mask on the same object; play needs one, because the getter and setter
 		// read it on every tween step.
 		if (mask == null)
-			mask = GetComponent<SpriteTextureRectMask>();
+			mask = GetComponent<SpriteTextureRectMaskRotation>();
 	}
 
 	public void play()

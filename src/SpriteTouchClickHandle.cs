@@ -77,7 +77,7 @@ public class SpriteTouchClickHandle : ClickHandle
 	/// <summary>
 	/// Shows the lock.
 	/// </summary>
-	protected override void ShowLock()
+	public override void ShowLock()
 	{
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Particle2DPackage;
 using UnityEngine.UI;
 using UnityEngine.Events;
 

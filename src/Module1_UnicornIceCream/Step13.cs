@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DragAndScale;
 
 namespace Module1_UnicornIceCream
 {

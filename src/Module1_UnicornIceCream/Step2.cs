@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using DG.Tweening;
-using DragAndScale;
 
 namespace Module1_UnicornIceCream
 {
@@ -215,7 +214,7 @@ namespace Module1_UnicornIceCream
 				if (machineIndex == newMachindIndex) {
 				} else {
 					machineIndex = int.Parse (go.transform.parent.name);
-					waterInBowl.GetComponent<SpriteTextureRectMask> ().maskSize.height = 0f;
+					waterInBowl.GetComponent<SpriteTextureRectMaskRotation> ().maskSize.height = 0f;
 				}
 				string path = "UNICORN/2/flow_" + flows [machineIndex] + "3.png";
 				flow.GetComponent<DynamicAsset> ().url = path;
@@ -278,8 +277,8 @@ namespace Module1_UnicornIceCream
 		private void DropWater ()
 		{
 			float height = 4.05f;
-			waterInBowl.GetComponent<SpriteTextureRectMask> ().maskSize.height += height / 60f;
-			if (waterInBowl.GetComponent<SpriteTextureRectMask> ().maskSize.height >= height && !nextShowed) {
+			waterInBowl.GetComponent<SpriteTextureRectMaskRotation> ().maskSize.height += height / 60f;
+			if (waterInBowl.GetComponent<SpriteTextureRectMaskRotation> ().maskSize.height >= height && !nextShowed) {
 				nextShowed = true;
 				showNextButton ();
 				AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetVoiceOverPath ("Good job.mp3"));

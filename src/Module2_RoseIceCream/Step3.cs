@@ -95,8 +95,8 @@ namespace Module2_RoseIceCream
 		//滴水过程
 		void DropWater()
 		{
-			waterInBowl.GetComponent<SpriteMask>().maskSize.height += 1f / 30;
-			if (waterInBowl.GetComponent<SpriteMask>().maskSize.height >= 2) {
+			waterInBowl.GetComponent<SpriteTextureRectMaskRotation>().maskSize.height += 1f / 30;
+			if (waterInBowl.GetComponent<SpriteTextureRectMaskRotation>().maskSize.height >= 2) {
 
 				CancelInvoke ("DropWater");
 

@@ -168,7 +168,7 @@ namespace Module4_MacornIceCream
 
         void nextButtonClick()
         {
-            GameObject step14Go = goStep(14);
+            GameObject step14Go = goStep(14).gameObject;
             Step14 step14 = step14Go.GetComponent<Step14>();
             step14.mixIndex = int.Parse(selectedItem.name) + 1;
         }

@@ -138,7 +138,7 @@ namespace Module4_MacornIceCream
         {
             mixInSpoon.SetActive(false);
 
-            GameObject step15Go = goStep("15");
+            GameObject step15Go = goStep("15").gameObject;
             Step15 step15 = step15Go.GetComponent<Step15>();
             step15.mixIndex = this.mixIndex;
         }

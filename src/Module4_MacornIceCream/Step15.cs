@@ -77,7 +77,7 @@ namespace Module4_MacornIceCream
 
 		protected virtual void nextButtonClick()
         {
-            GameObject step16Go = goStep("16");
+            GameObject step16Go = goStep("16").gameObject;
             Step16 step16 = step16Go.GetComponent<Step16>();
             step16.mixIndex = this.mixIndex;
         }

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Qarth;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
-using SUPERCharacter;
 
 namespace Module4_MacornIceCream
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using SUPERCharacter;
 
 namespace Module4_MacornIceCream
 {
@@ -93,8 +92,8 @@ namespace Module4_MacornIceCream
 
         void DropWater()
         {
-            waterInBag.GetComponent<SpriteTextureRectMask>().maskSize.height += 0.046166666f;
-            if (waterInBag.GetComponent<SpriteTextureRectMask>().maskSize.height >= 2.77f)
+            waterInBag.GetComponent<SpriteTextureRectMaskRotation>().maskSize.height += 0.046166666f;
+            if (waterInBag.GetComponent<SpriteTextureRectMaskRotation>().maskSize.height >= 2.77f)
             {
                 CancelInvoke("DropWater");
                 AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Pouring suace.mp3"));
@@ -143,8 +142,8 @@ namespace Module4_MacornIceCream
 
                 var mat = Resources.Load<Material>("Mat/macorn_ice_cream/step3/SpriteTextureMask2");
                 waterInBag.GetComponent<SpriteRenderer>().material = mat;
-                waterInBag.GetComponent<SpriteTextureRectMask>().maskMaterials[0] = mat;
-                waterInBag.GetComponent<SpriteTextureRectMask>().maskTexture = Resources.Load<Texture2D>("Image/macorn_ice_cream/step3/2/bag_shadow2_1");
+                waterInBag.GetComponent<SpriteTextureRectMaskRotation>().maskMaterials[0] = mat;
+                waterInBag.GetComponent<SpriteTextureRectMaskRotation>().maskTexture = Resources.Load<Texture2D>("Image/macorn_ice_cream/step3/2/bag_shadow2_1");
 
                 showNextButton();
                 AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Nice.mp3"));

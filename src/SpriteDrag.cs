@@ -1,0 +1,168 @@
+/*
+ * Lets the player drag this sprite with the pointer. A press on the sprite's collider picks it up
+ * (OnBeginDragAction); while the pointer is held the sprite follows it, keeping the spot where it
+ * was grabbed under the pointer (OnDragAction every frame); the release drops it. A drop counts
+ * when no target is set or the pointer is over the target, and then OnEndDragAction runs. A
+ * handler that uses the tool up turns the drag off (enabled = false); a sprite whose drag is still
+ * on after a drop, or that was dropped away from the target, moves back to where the drag began
+ * and OnTweenBackAction runs when it is back. Of several draggable sprites under the pointer only
+ * the one drawn on top (highest sortingOrder) is picked up, and nothing is picked up while
+ * UIManager.IsLocked.
+ */
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+
+public class SpriteDrag : MonoBehaviour
+{
+    /// <summary>
+    /// Where a drop counts; left empty, a drop anywhere counts.
+    /// </summary>
+    public Collider2D target;
+    public float tweenBackTime = 0.3f;
+
+    public Action<SpriteDrag> OnBeginDragAction;
+    public Action<SpriteDrag> OnDragAction;
+    public Action<SpriteDrag> OnEndDragAction;
+    public Action<SpriteDrag> OnTweenBackAction;
+
+    private static readonly List<SpriteDrag> s_drags = new List<SpriteDrag>();
+    /// <summary>
+    /// The frame whose press picked a sprite up, so one press never picks up two.
+    /// </summary>
+    private static int s_pressFrame = -1;
+    private static SpriteDrag s_pressOwner;
+
+    private bool m_isDragging;
+    private Vector3 m_originPos;
+    private Vector3 m_grabOffset;
+    private Tween m_backTween;
+
+    void OnEnable()
+    {
+        s_drags.Add(this);
+    }
+
+    void OnDisable()
+    {
+        s_drags.Remove(this);
+        m_isDragging = false;
+    }
+
+    void Update()
+    {
+        if (!m_isDragging)
+        {
+            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && TopmostUnder(PointerWorldPos()) == this)
+            {
+                BeginDrag();
+            }
+            return;
+        }
+        if (Input.GetMouseButton(0))
+        {
+            Drag();
+        }
+        else
+        {
+            EndDrag();
+        }
+    }
+
+    private void BeginDrag()
+    {
+        if (m_backTween != null)
+        {
+            m_backTween.Kill();
+            m_backTween = null;
+        }
+        m_isDragging = true;
+        s_pressFrame = Time.frameCount;
+        s_pressOwner = this;
+        m_originPos = transform.position;
+        Vector3 pointer = PointerWorldPos();
+        m_grabOffset = new Vector3(m_originPos.x - pointer.x, m_originPos.y - pointer.y, 0);
+        if (OnBeginDragAction != null)
+        {
+            OnBeginDragAction(this);
+        }
+    }
+
+    private void Drag()
+    {
+        Vector3 pointer = PointerWorldPos();
+        transform.position = new Vector3(pointer.x + m_grabOffset.x, pointer.y + m_grabOffset.y, transform.position.z);
+        if (OnDragAction != null)
+        {
+            OnDragAction(this);
+        }
+    }
+
+    private void EndDrag()
+    {
+        m_isDragging = false;
+        bool onTarget = target == null || target.OverlapPoint(PointerWorldPos());
+        if (onTarget && OnEndDragAction != null)
+        {
+            OnEndDragAction(this);
+        }
+        // The handler turns the drag off when the tool is used; otherwise the tool goes back.
+        if (!onTarget || (enabled && gameObject.activeInHierarchy))
+        {
+            TweenBack();
+        }
+    }
+
+    private void TweenBack()
+    {
+        m_backTween = transform.DOMove(m_originPos, tweenBackTime).OnComplete(() =>
+        {
+            m_backTween = null;
+            if (OnTweenBackAction != null)
+            {
+                OnTweenBackAction(this);
+            }
+        });
+    }
+
+    private bool IsUnder(Vector2 point)
+    {
+        Collider2D col = GetComponent<Collider2D>();
+        return col != null && col.enabled && col.OverlapPoint(point);
+    }
+
+    private int SortingOrder()
+    {
+        SpriteRenderer render = GetComponent<SpriteRenderer>();
+        return render != null ? render.sortingOrder : 0;
+    }
+
+    /// <summary>
+    /// The enabled drag under the point that is drawn on top; the earlier one wins a tie.
+    /// </summary>
+    private static SpriteDrag TopmostUnder(Vector2 point)
+    {
+        // A destroyed sprite is dropped here in case it was never disabled.
+        s_drags.RemoveAll(item => item == null);
+        SpriteDrag topmost = null;
+        foreach (SpriteDrag drag in s_drags)
+        {
+            if (drag.IsUnder(point) && (topmost == null || drag.SortingOrder() > topmost.SortingOrder()))
+            {
+                topmost = drag;
+            }
+        }
+        return topmost;
+    }
+
+    private static bool PressTaken()
+    {
+        return s_pressOwner != null && s_pressFrame == Time.frameCount;
+    }
+
+    private static Vector3 PointerWorldPos()
+    {
+        return Camera.main.ScreenToWorldPoint(Input.mousePosition);
+    }
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+
+/// <summary>
+/// The store's product ids and what has been bought, kept in PlayerPrefs.
+/// </summary>
+public class UnlockManager
+{
+    // Google Play ids; ConstDefine also holds the *_AM ids of the other store.
+    public const string full_version = ConstDefine.IAPID_ALL_GP;
+    public const string all_content = ConstDefine.IAPID_ITEMS_GP;
+    public const string all_level = ConstDefine.IAPID_FOODS_GP;
+    public const string no_ads = ConstDefine.IAPID_NO_ADS_GP;
+
+    const string kUnlockFullVersionKey = "UnlockFullVersion";
+    const string kUnlockAllContentKey = "UnlockAllContent";
+    const string kUnlockAllLevelKey = "UnlockAllLevel";
+    const string kRateusedKey = "Rateused";
+    const string kLvCompleteCountKey = "LvCompleteCount";
+
+    static UnlockManager inst;
+
+    UnlockManager()
+    {
+    }
+
+    public static UnlockManager instance
+    {
+        get
+        {
+            if (inst == null)
+            {
+                inst = new UnlockManager();
+            }
+            return inst;
+        }
+    }
+
+    public bool GetUnlockFullVersion()
+    {
+        return PlayerPrefs.GetInt(kUnlockFullVersionKey, 0) == 1;
+    }
+
+    public void SaveUnlockFullVersion()
+    {
+        Save(kUnlockFullVersionKey, 1);
+    }
+
+    public bool GetUnlockAllContent()
+    {
+        return PlayerPrefs.GetInt(kUnlockAllContentKey, 0) == 1;
+    }
+
+    public void SaveUnlockAllContent()
+    {
+        Save(kUnlockAllContentKey, 1);
+    }
+
+    public bool GetUnlockAllLevel()
+    {
+        return PlayerPrefs.GetInt(kUnlockAllLevelKey, 0) == 1;
+    }
+
+    public void SaveUnlockAllLevel()
+    {
+        Save(kUnlockAllLevelKey, 1);
+    }
+
+    /// <summary>
+    /// Remembers that the player went to rate the game.
+    /// </summary>
+    public void SaveRateused()
+    {
+        Save(kRateusedKey, 1);
+    }
+
+    /// <summary>
+    /// Starts counting completed levels again (the player declined to rate for now).
+    /// </summary>
+    public void ResetLvCompleteCount()
+    {
+        Save(kLvCompleteCountKey, 0);
+    }
+
+    void Save(string key, int value)
+    {
+        PlayerPrefs.SetInt(key, value);
+        PlayerPrefs.Save();
+    }
+}
