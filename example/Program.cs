@@ -24,9 +24,6 @@ static class Program
         var btnPlay = new GameObject("btnPlay", typeof(RectTransform));
         btnPlay.transform.SetParent(canvas.transform);
         new GameObject("Particle", typeof(RectTransform), typeof(Particle2DUGUI)).transform.SetParent(btnPlay.transform);
-        var home = new GameObject("Home");
-        home.SetActive(false);
-        home.AddComponent<Home>().btnPlay = btnPlay;
-        home.SetActive(true);
+        new GameObject("Home").AddComponent<Home>().btnPlay = btnPlay;
     }
 }

@@ -18,11 +18,8 @@ public static class Scenes
         var btnPlay = new GameObject("btnPlay", typeof(RectTransform));
         btnPlay.transform.SetParent(canvas.transform);
         new GameObject("Particle", typeof(RectTransform), typeof(Particle2DUGUI)).transform.SetParent(btnPlay.transform);
-        var go = new GameObject("Home");
-        go.SetActive(false);
-        var home = go.AddComponent<Home>();
+        var home = new GameObject("Home").AddComponent<Home>();
         home.btnPlay = btnPlay;
-        go.SetActive(true);
         return home;
     }
 }
