@@ -1,6 +1,6 @@
 /*
- * Runs the full store popup. It finds its two buttons by child name and sends the no-ads and
- * all-decorations purchases to IapManager, playing a click sound on each press. Start runs Init
+ * Runs the full store popup. It finds its two buttons by child name and sends the no-ads purchase
+ * to IapManager (StoreUI.Init wires BtnBuyDeco), playing a click sound on each press. Start runs Init
  * and marks the store as showing, and OnDestroy clears that mark after the base cleanup.
  */
 using UnityEngine;
@@ -19,7 +19,6 @@ public class MainStoreUI : StoreUI
 		noADsBtn = transform.Find("BtnNoADs").GetComponent<Button>();
 		noADsBtn.onClick.AddListener (OnNoADsBtn);
 		buyDecoBtn = transform.Find("BtnBuyDeco").GetComponent<Button>();
-		buyDecoBtn.onClick.AddListener (OnBuyDecoBtn);
 	}
 
 	private void Start()
