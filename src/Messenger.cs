@@ -42,10 +42,35 @@ public static class Messenger
 
     public static void DispatchEvent(string eventName)
     {
+        foreach (Action callback in Listeners<Action>(eventName))
+        {
+            callback();
+        }
+    }
+
+    public static void DispatchEvent<T>(string eventName, T arg)
+    {
+        foreach (Action<T> callback in Listeners<Action<T>>(eventName))
+        {
+            callback(arg);
+        }
+    }
+
+    public static void DispatchEvent<T1, T2>(string eventName, T1 arg1, T2 arg2)
+    {
+        foreach (Action<T1, T2> callback in Listeners<Action<T1, T2>>(eventName))
+        {
+            callback(arg1, arg2);
+        }
+    }
+
+    private static List<T> Listeners<T>(string eventName) where T : Delegate
+    {
+        List<T> callbacks = new List<T>();
         Delegate d;
         if (!eventTable.TryGetValue(eventName, out d))
         {
-            return;
+            return callbacks;
         }
 
         foreach (Delegate listener in d.GetInvocationList())
@@ -57,12 +82,13 @@ public static class Messenger
                 continue;
             }
 
-            Action callback = listener as Action;
+            T callback = listener as T;
             if (callback != null)
             {
-                callback();
+                callbacks.Add(callback);
             }
         }
+        return callbacks;
     }
 
     private static void Add(string eventName, Delegate handler)
