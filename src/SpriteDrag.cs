@@ -7,7 +7,8 @@
  * on after a drop, or that was dropped away from the target, moves back to where the drag began
  * and OnTweenBackAction runs when it is back. Of several draggable sprites under the pointer only
  * the one drawn on top (highest sortingOrder) is picked up, and nothing is picked up while
- * UIManager.IsLocked.
+ * UIManager.IsLocked. While dragging it sends OnHover (the other colliders under the pointer) or
+ * OnHoverOut to the sprite's components, and OnDrop with those colliders on release.
  */
 using System;
 using System.Collections.Generic;
@@ -97,11 +98,22 @@ public class SpriteDrag : MonoBehaviour
         {
             OnDragAction(this);
         }
+        // A SpriteDragHoverListener on the sprite hears what the drag is over, or that it is over nothing.
+        Collider2D[] under = CollidersUnder();
+        if (under.Length > 0)
+        {
+            SendMessage("OnHover", under, SendMessageOptions.DontRequireReceiver);
+        }
+        else
+        {
+            SendMessage("OnHoverOut", null, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     private void EndDrag()
     {
         m_isDragging = false;
+        SendMessage("OnDrop", CollidersUnder(), SendMessageOptions.DontRequireReceiver);
         bool onTarget = target == null || target.OverlapPoint(PointerWorldPos());
         if (onTarget && OnEndDragAction != null)
         {
@@ -124,6 +136,15 @@ public class SpriteDrag : MonoBehaviour
                 OnTweenBackAction(this);
             }
         });
+    }
+
+    /// <summary>
+    /// The other colliders under the pointer.
+    /// </summary>
+    private Collider2D[] CollidersUnder()
+    {
+        Collider2D own = GetComponent<Collider2D>();
+        return Array.FindAll(Physics2D.OverlapPointAll(PointerWorldPos()), col => col != own);
     }
 
     private bool IsUnder(Vector2 point)

@@ -4,7 +4,7 @@ using DG.Tweening;
 namespace Module1_UnicornIceCream
 {
     /// <summary>
-    /// 加冰淇淋球 (add the ice cream): a scoop with a ball of ice cream in the flavour made slides in,
+    /// 加冰淇淋球 (add the ice cream): a scoop with a ball of ice cream in the flavour poured slides in,
     /// and a tap on it (its SpriteTouch's onClick bound to OnClickSingle) puts the ball on top of the
     /// slushy and ice from Step11. The next button hands the water, the ice and the ice cream on to
     /// Step13.
@@ -39,10 +39,10 @@ namespace Module1_UnicornIceCream
             {
                 iceInCup.GetComponent<DynamicAsset>().url = iceFilePath;
             }
-            string fruitName = GetComponentInParent<UnicornSundaeIceCream>().fruitName;
-            if (fruitName.Length > 0)
+            // The ice cream takes the flavour of the slushy poured (its file name), which need not be the last one made.
+            if (waterFilePath.Length > 0)
             {
-                icecreamFilePath = "UNICORN/12/icecream/" + fruitName + ".png";
+                icecreamFilePath = "UNICORN/12/icecream/" + System.IO.Path.GetFileName(waterFilePath);
             }
             icecreamInScoop.GetComponent<DynamicAsset>().url = icecreamFilePath;
             icecreamInCup.GetComponent<DynamicAsset>().url = icecreamFilePath;
