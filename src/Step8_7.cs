@@ -141,6 +141,7 @@ public class Step8_7 : StepBase
 		disableTouch (colorBottle);
 		colorBottle.transform.DOMove (new Vector3 (1f, 1.5f, 0f), 1.0f).OnComplete (() => {
 			enableTouch(colorBottle);
+			UIManager.instance.UnlockScreen();
 			FingerScript.doUpdownFinger(finger.transform,colorBottle.transform.position);
 		});
 	}

@@ -88,7 +88,7 @@ public class Step8_8 : StepBase
 			GameObject littleBowl = transform.Find ("LittleBowl" + (i + 1)).gameObject;
 			littleBowl.transform.DOBlendableMoveBy (new Vector3 (moveStep, 0, 0), 1f);
 			littleBowl.GetComponent<SpriteDrag>().enabled = false;
-			littleBowl.GetComponent<SpriteDrag> ().OnEndDragAction += OnEndDragAction;
+			littleBowl.GetComponent<SpriteDrag> ().OnEndDragAction = OnEndDragAction;
 
 		}
 		curBowl = transform.Find ("LittleBowl" + (bowlIndex)).gameObject;

@@ -94,7 +94,7 @@ public class Step9 : StepBase {
             -203
         };
         RectTransform dragRect = GameObject.Find("Canvas/DragRect").GetComponent<RectTransform>();
-        dragRect.offsetMax = new Vector2(-300, scrollableChilds[endCount - 1]);
+        dragRect.offsetMax = new Vector2(-300, scrollableChilds[endCount - 2]);
     }
 
     public void OnSortToggle(Transform toggle) {
