@@ -102,7 +102,7 @@ namespace Module2_RoseIceCream
         {
             FingerScript.HideFinger(finger);
 
-            int index = int.Parse(go.name);
+            int index = int.Parse(go.name) + 1;
 
             UIManager.instance.LockScreen();
             var seq = DOTween.Sequence();
