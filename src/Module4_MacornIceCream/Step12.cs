@@ -70,8 +70,8 @@ namespace Module4_MacornIceCream
 					machineTempBtn.transform.DORotate(new Vector3(0, 0, -150), 1).OnComplete(()=>{
 						AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3"), 1, 0);
 						AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(new string[]{ "Wow you are very talented.mp3", "Sweet.mp3" }), 1, 0);
+						machineTemp.transform.rotation = machineTempBtn.transform.rotation;
 					});
-					machineTemp.transform.rotation = machineTempBtn.transform.rotation;
 
 					disableTouch(machineTempBtn);
 					enableTouch(machineTimeBtn);

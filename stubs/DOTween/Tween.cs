@@ -54,6 +54,13 @@ namespace DG.Tweening
         /// <summary>Unity's "destroyed == null" for a UnityEngine.Object target.</summary>
         internal static bool IsDead(object target) => target is UnityEngine.Object o && o == null;
 
+        /// <summary>As DOTween's safe mode does, an exception in a callback is logged and the tweens go on.</summary>
+        internal static void Safe(TweenCallback callback)
+        {
+            try { callback?.Invoke(); }
+            catch (Exception e) { UnityEngine.Debug.LogException(e); }
+        }
+
         internal void Tick(float dt)
         {
             if (!playing) return;
@@ -70,7 +77,7 @@ namespace DG.Tweening
         internal void Goto(float to, bool callbacks)
         {
             if (!startedUp) { startedUp = true; Startup(); }
-            if (!playedOnce) { playedOnce = true; onStart?.Invoke(); if (!active) return; }
+            if (!playedOnce) { playedOnce = true; Safe(onStart); if (!active) return; }
             float full = FullDuration;
             if (to > full) to = full;
             if (duration > 0)
@@ -89,7 +96,7 @@ namespace DG.Tweening
             if (active && !complete && to >= full)
             {
                 complete = true;
-                onComplete?.Invoke();
+                Safe(onComplete);
                 if (!nested && autoKill) Deactivate();
             }
         }
@@ -211,7 +218,7 @@ namespace DG.Tweening
                 if (it.callback != null)
                 {
                     it.done = true;
-                    if (callbacks) it.callback();
+                    if (callbacks) Safe(it.callback);
                 }
                 else
                 {
