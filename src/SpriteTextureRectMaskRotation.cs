@@ -132,7 +132,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 
 	private float GetMinX(Vector3[] pVector)
 	{
-		float fMax = 0.0f;
+		float fMax = pVector[0].x;
 		for (int i = 0; i < pVector.Length; i++)
 		{
 			if(pVector[i].x < fMax)
@@ -158,7 +158,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 
 	private float GetMinY(Vector3[] pVector)
 	{
-		float fMax = 0.0f;
+		float fMax = pVector[0].y;
 		for (int i = 0; i < pVector.Length; i++)
 		{
 			if(pVector[i].y < fMax)
