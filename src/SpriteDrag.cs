@@ -55,7 +55,7 @@ public class SpriteDrag : MonoBehaviour
     {
         if (!m_isDragging)
         {
-            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && TopmostUnder(PointerWorldPos()) == this)
+            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && TopmostUnder(s_drags, PointerWorldPos()) == this)
             {
                 BeginDrag();
             }
@@ -147,34 +147,35 @@ public class SpriteDrag : MonoBehaviour
         return Array.FindAll(Physics2D.OverlapPointAll(PointerWorldPos()), col => col != own);
     }
 
-    private bool IsUnder(Vector2 point)
-    {
-        Collider2D col = GetComponent<Collider2D>();
-        return col != null && col.enabled && col.OverlapPoint(point);
-    }
-
-    private int SortingOrder()
-    {
-        SpriteRenderer render = GetComponent<SpriteRenderer>();
-        return render != null ? render.sortingOrder : 0;
-    }
-
     /// <summary>
-    /// The enabled drag under the point that is drawn on top; the earlier one wins a tie.
+    /// Of the sprites given, the enabled one under the point that is drawn on top (highest
+    /// sortingOrder); the earlier one wins a tie. SpriteTouch picks its press the same way.
     /// </summary>
-    private static SpriteDrag TopmostUnder(Vector2 point)
+    internal static T TopmostUnder<T>(List<T> sprites, Vector2 point) where T : Component
     {
         // A destroyed sprite is dropped here in case it was never disabled.
-        s_drags.RemoveAll(item => item == null);
-        SpriteDrag topmost = null;
-        foreach (SpriteDrag drag in s_drags)
+        sprites.RemoveAll(item => item == null);
+        T topmost = null;
+        foreach (T sprite in sprites)
         {
-            if (drag.IsUnder(point) && (topmost == null || drag.SortingOrder() > topmost.SortingOrder()))
+            if (IsUnder(sprite, point) && (topmost == null || SortingOrder(sprite) > SortingOrder(topmost)))
             {
-                topmost = drag;
+                topmost = sprite;
             }
         }
         return topmost;
+    }
+
+    internal static bool IsUnder(Component sprite, Vector2 point)
+    {
+        Collider2D col = sprite.GetComponent<Collider2D>();
+        return col != null && col.enabled && col.OverlapPoint(point);
+    }
+
+    private static int SortingOrder(Component sprite)
+    {
+        SpriteRenderer render = sprite.GetComponent<SpriteRenderer>();
+        return render != null ? render.sortingOrder : 0;
     }
 
     private static bool PressTaken()
@@ -182,7 +183,7 @@ public class SpriteDrag : MonoBehaviour
         return s_pressOwner != null && s_pressFrame == Time.frameCount;
     }
 
-    private static Vector3 PointerWorldPos()
+    internal static Vector3 PointerWorldPos()
     {
         return Camera.main.ScreenToWorldPoint(Input.mousePosition);
     }

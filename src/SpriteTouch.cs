@@ -47,7 +47,7 @@ public class SpriteTouch : MonoBehaviour
     {
         if (!m_isDown)
         {
-            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && TopmostUnder(PointerWorldPos()) == this)
+            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && SpriteDrag.TopmostUnder(s_touches, SpriteDrag.PointerWorldPos()) == this)
             {
                 m_isDown = true;
                 s_pressFrame = Time.frameCount;
@@ -59,7 +59,7 @@ public class SpriteTouch : MonoBehaviour
         if (!Input.GetMouseButton(0))
         {
             m_isDown = false;
-            bool over = IsUnder(PointerWorldPos());
+            bool over = SpriteDrag.IsUnder(this, SpriteDrag.PointerWorldPos());
             m_onUp.Invoke();
             if (over)
             {
@@ -68,43 +68,8 @@ public class SpriteTouch : MonoBehaviour
         }
     }
 
-    private bool IsUnder(Vector2 point)
-    {
-        Collider2D col = GetComponent<Collider2D>();
-        return col != null && col.enabled && col.OverlapPoint(point);
-    }
-
-    private int SortingOrder()
-    {
-        SpriteRenderer render = GetComponent<SpriteRenderer>();
-        return render != null ? render.sortingOrder : 0;
-    }
-
-    /// <summary>
-    /// The enabled touch under the point that is drawn on top; the earlier one wins a tie.
-    /// </summary>
-    private static SpriteTouch TopmostUnder(Vector2 point)
-    {
-        // A destroyed sprite is dropped here in case it was never disabled.
-        s_touches.RemoveAll(item => item == null);
-        SpriteTouch topmost = null;
-        foreach (SpriteTouch touch in s_touches)
-        {
-            if (touch.IsUnder(point) && (topmost == null || touch.SortingOrder() > topmost.SortingOrder()))
-            {
-                topmost = touch;
-            }
-        }
-        return topmost;
-    }
-
     private static bool PressTaken()
     {
         return s_pressOwner != null && s_pressFrame == Time.frameCount;
-    }
-
-    private static Vector3 PointerWorldPos()
-    {
-        return Camera.main.ScreenToWorldPoint(Input.mousePosition);
     }
 }
