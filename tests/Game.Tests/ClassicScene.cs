@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Scenes;
 
 // A SpriteTouch click bound to the step's OnClickSingle with the touched object, as a scene binds it; it sits on the
 // object, so an Instantiate copy reports the copy.
@@ -14,8 +15,7 @@ public class ClickSingle : MonoBehaviour
 }
 
 // The host's part for the Classic module (scene "ClassicIceCream": Steps/Step1 ... Steps/StepEat with the children and
-// inspector fields each step reads) and for the scene "Serve"; the overlay's next button, CanvasLock, the cameras and
-// the prefabs the code loads.
+// inspector fields each step reads) and for the scene "Serve"; the overlay's next button, CanvasLock and the cameras.
 public static class ClassicScene
 {
     const string Stars = ";Progress;Progress/Star#4:-";
@@ -120,15 +120,6 @@ public static class ClassicScene
 
     static T Also<T>(this T t, Action<T> act) { act(t); return t; }
 
-    static BoxCollider2D Collider(GameObject go) => go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
-
-    static void Set(object target, string field, object value)
-    {
-        var f = target.GetType().GetField(field);
-        if (value is GameObject go && f.FieldType != typeof(GameObject)) value = go.GetComponent(f.FieldType);
-        f.SetValue(target, value);
-    }
-
     static GameObject Objects(string name, Type type, string objects, Transform parent = null)
     {
         var go = new GameObject(name);
@@ -141,23 +132,19 @@ public static class ClassicScene
     // Main camera, Canvas/ShopCanvas, Canvas/DragRect, CanvasLock and the overlay with its hidden next button.
     static void Common()
     {
-        new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.transform.position = new Vector3(0, 0, -10);
+        ToolScene.Camera();
         var canvas = Scenes.Canvas();
         HomeStoreScene.Ui("DragRect", canvas.transform);
         HomeStoreScene.Ui("CanvasLock", null);
-        var ui = HomeStoreScene.Ui("GameUI", canvas.transform).AddComponent<GameUIController>();
-        ui.btnNext = (RectTransform)HomeStoreScene.Ui("BtnNext", ui.transform, typeof(Image)).transform;
-        ui.btnNext.GetComponent<Image>().raycastTarget = false;
-        ui.btnNext.gameObject.SetActive(false);
+        GameUI(canvas.transform);
     }
 
     public static void Build()
     {
         Common();
         var module = new GameObject("ClassicIceCream").AddComponent<ClassicIceCream>();
-        var camera = new GameObject("CaptureCamera").AddComponent<Camera>();
+        var camera = CaptureCamera();
         camera.transform.SetParent(module.transform);
-        camera.cullingMask = 1 << LayerMask.NameToLayer("ScreenShot");
         var steps = new GameObject("Steps").transform;
         steps.SetParent(module.transform);
         foreach (var (name, type, objects) in Steps) Objects(name, type, objects, steps).SetActive(name == "Step1");
@@ -205,17 +192,5 @@ public static class ClassicScene
             "Customer1/slots/milkshake/ms@0,1:r;Customer2@9,0:-m;Customer2/slots/milkshake/ms@0,1:r;MoneyBox@5,4=moneyBox;" +
             "Coins/Money:-Or=moneyPrefab").GetComponent<Serve>();
         serve.customers = new[] { serve.transform.Find("Customer1").gameObject, serve.transform.Find("Customer2").gameObject };
-    }
-
-    // The prefabs the module loads: the stores and locks, the hint finger, the particles.
-    public static void Prefabs()
-    {
-        HomeStoreScene.Prefabs();
-        EngineHost.Build(() =>
-        {
-            EngineHost.RegisterPrefab("Prefabs/Finger/finger", new GameObject("finger", typeof(SpriteRenderer)));
-            foreach (var name in new[] { "Bit", "Dec" })
-                EngineHost.RegisterPrefab("Particle2/Prefab/" + name, new GameObject(name, typeof(Particle2DSystem)));
-        });
     }
 }

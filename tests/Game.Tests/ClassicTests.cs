@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 // J10: scene "ClassicIceCream" -> ClassicIceCream.Start, Step1 -> ... -> Step9 -> StepEat; J14: the eat step (TapEat);
 // J15: StepEatFood.OnClickServe -> scene "Serve". Driven with the pointer, the overlay's next button and frames.
@@ -12,7 +13,7 @@ public class ClassicTests : EngineTest
 
     public ClassicTests()
     {
-        ClassicScene.Prefabs();
+        ModulePrefabs("Bit", "Dec");
         EngineHost.RegisterScene("ClassicIceCream", ClassicScene.Build);
         EngineHost.RegisterScene("Serve", ClassicScene.BuildServe);
         EngineHost.LoadScene("ClassicIceCream");
@@ -22,21 +23,6 @@ public class ClassicTests : EngineTest
 
     T Step<T>() where T : Component => module.GetComponentInChildren<T>(true);
     GameObject Find(string path) => module.transform.Find("Steps/" + path)?.gameObject;
-
-    static void Until(Func<bool> done, float seconds = 40)
-    {
-        for (float t = 0; !done(); t += EngineHost.DeltaTime)
-        {
-            Assert.True(t < seconds, "timed out");
-            EngineHost.Frame();
-        }
-    }
-
-    static void Pointer(Vector3 world, bool pressed, int frames = 1)
-    {
-        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(world), pressed);
-        EngineHost.RunFrames(frames);
-    }
 
     // Waits until the object is shown, takes input and has stopped moving, then presses on it.
     static Vector3 PressOn(GameObject go, Func<bool> ready)
@@ -111,8 +97,6 @@ public class ClassicTests : EngineTest
         Decorate();
     }
 
-    static void Bite(Vector3 at) { Pointer(at, true); Pointer(at, false); }
-
     // Bites all over the food, then once more after the 0.8 s that TapEat waits between measures, until it is eaten.
     static void EatUp(TapEat item)
     {
@@ -120,9 +104,9 @@ public class ClassicTests : EngineTest
         {
             Assert.True(round < 4, "not eaten");
             for (float x = -0.6f; x < 0.7f; x += 0.3f)
-                for (float y = -1.6f; y < 1.3f; y += 0.3f) Bite(new Vector3(x, y));
+                for (float y = -1.6f; y < 1.3f; y += 0.3f) Scenes.Tap(new Vector3(x, y));
             EngineHost.RunSeconds(0.9f);
-            Bite(Vector3.zero);
+            Scenes.Tap(Vector3.zero);
         }
     }
 
@@ -319,7 +303,7 @@ public class ClassicTests : EngineTest
         Assert.True(Alpha(items[1].painter, 150, 150) > 0.9f);
         Assert.True(items[0].enableEat);
         Assert.False(items[1].enableEat);
-        Bite(new Vector3(0, -1));
+        Scenes.Tap(new Vector3(0, -1));
         Assert.Equal(0, Alpha(items[0].painter, 150, 73));
         Next();
         Assert.Equal("Map", EngineHost.ActiveScene);

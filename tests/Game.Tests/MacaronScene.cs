@@ -1,12 +1,13 @@
 using System;
-using System.Linq;
 using System.Text.RegularExpressions;
 using M = Module4_MacornIceCream;
 using UnityEngine;
 using UnityEngine.UI;
+using static HomeStoreScene;
+using static Scenes;
 
 // The host's part for the Macaron module: scene "MacaronIceCreamSandwich" with Steps/Step1 ... Steps/StepEat, the
-// children and inspector fields each step reads, the overlay's next button, CanvasLock, the cameras and the prefabs.
+// children and inspector fields each step reads, the overlay's next button, CanvasLock and the cameras.
 public static class MacaronScene
 {
     const string Stars = ";Progress;Progress/Star1:-;Progress/Star2:-;Progress/Star3:-;Progress/Star4:-";
@@ -88,17 +89,6 @@ public static class MacaronScene
         return go;
     }
 
-    static BoxCollider2D Collider(GameObject go) => go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
-
-    static void Set(object target, string field, object value)
-    {
-        var f = target.GetType().GetField(field);
-        if (value is GameObject go && f.FieldType != typeof(GameObject)) value = go.GetComponent(f.FieldType);
-        f.SetValue(target, value);
-    }
-
-    static GameObject Ui(string name, Transform parent, params Type[] types) => HomeStoreScene.Ui(name, parent, types);
-
     // A scroll list as Step13 and Step16 read it: a wide view, the items' parent and the hidden item template.
     static void Scroll(MonoBehaviour step)
     {
@@ -113,24 +103,9 @@ public static class MacaronScene
         Set(step, "itemsParent", Ui("ItemsParent", view.transform, typeof(GridLayoutGroup)).transform);
     }
 
-    public static Sprite WhiteSprite()
-    {
-        var tex = new Texture2D(100, 100);
-        tex.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 100 * 100).ToArray());
-        return Sprite.Create(tex, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 100);
-    }
-
     public static void Build()
     {
-        var canvas = Scenes.Canvas();
-        var ui = Ui("GameUI", canvas.transform).AddComponent<GameUIController>();
-        ui.btnNext = (RectTransform)Ui("BtnNext", ui.transform, typeof(Image)).transform;
-        ui.btnNext.GetComponent<Image>().raycastTarget = false;
-        ui.btnNext.gameObject.SetActive(false);
-        Ui("CanvasLock", null);
-        new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.transform.position = new Vector3(0, 0, -10);
-        var captureCamera = new GameObject("CaptureCamera").AddComponent<Camera>();
-        captureCamera.cullingMask = 1 << LayerMask.NameToLayer("ScreenShot");
+        var captureCamera = ModuleOverlay();
 
         var module = new GameObject("MacaronIceCreamSandwich").AddComponent<MacaronIceCreamSandwich>();
         var stepsRoot = new GameObject("Steps").transform;
@@ -169,7 +144,7 @@ public static class MacaronScene
         Scroll(step16);
         ((RectTransform)Find("Step16/Canvas/DragRect")).sizeDelta = new Vector2(20, 20);
         Find("Step16/Tool/Decoration/syrup").GetComponent<DynamicAsset>().url = "macorn_ice_cream/step7/syrup/syrup1.png";
-        Find("Step16/Tool/LittleBowl/Bottom").GetComponent<SpriteRenderer>().sprite = WhiteSprite();
+        Find("Step16/Tool/LittleBowl/Bottom").GetComponent<SpriteRenderer>().sprite = ToolScene.Solid();
         foreach (var capture in module.GetComponentsInChildren<ScreenCaptureRect>(true))
         {
             capture.renderCamera = captureCamera;
@@ -182,16 +157,5 @@ public static class MacaronScene
             Find("StepEat/" + part).GetComponent<TapEat>().screenCaptureRect = S<StepEatFood>().screenCaptureRect;
         }
         S<StepEatFood>().eatItems = new[] { Find("StepEat/Base"), Find("StepEat/Decoration") };
-    }
-
-    // The prefabs the module loads: the stores and locks, the hint finger, the bite particles.
-    public static void Prefabs()
-    {
-        HomeStoreScene.Prefabs();
-        EngineHost.Build(() =>
-        {
-            EngineHost.RegisterPrefab("Prefabs/Finger/finger", new GameObject("finger", typeof(SpriteRenderer)));
-            EngineHost.RegisterPrefab("Particle2/Prefab/Bit", new GameObject("Bit", typeof(Particle2DSystem)));
-        });
     }
 }

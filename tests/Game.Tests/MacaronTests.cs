@@ -3,6 +3,7 @@ using M = Module4_MacornIceCream;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 // J13: scene "MacaronIceCreamSandwich" -> MacaronIceCreamSandwich.Start, Step1 -> ... -> Step16 -> StepEat, driven
 // with the pointer, the overlay's next button and frames.
@@ -12,7 +13,7 @@ public class MacaronTests : EngineTest
 
     public MacaronTests()
     {
-        MacaronScene.Prefabs();
+        ModulePrefabs("Bit");
         EngineHost.RegisterScene("MacaronIceCreamSandwich", MacaronScene.Build);
         EngineHost.LoadScene("MacaronIceCreamSandwich");
         module = UnityEngine.Object.FindObjectOfType<MacaronIceCreamSandwich>();
@@ -21,21 +22,6 @@ public class MacaronTests : EngineTest
 
     T Step<T>() where T : Component => module.GetComponentInChildren<T>(true);
     GameObject Find(string path) => module.transform.Find("Steps/" + path).gameObject;
-
-    static void Until(Func<bool> done, float seconds = 40)
-    {
-        for (float t = 0; !done(); t += EngineHost.DeltaTime)
-        {
-            Assert.True(t < seconds, "timed out");
-            EngineHost.Frame();
-        }
-    }
-
-    static void Pointer(Vector3 world, bool pressed, int frames = 1)
-    {
-        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(world), pressed);
-        EngineHost.RunFrames(frames);
-    }
 
     // Waits until the object takes input and has stopped moving, then presses on it.
     static Vector3 PressOn(GameObject go, Func<bool> ready)

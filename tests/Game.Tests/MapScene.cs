@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using static ToolScene;
 
 // The "Map" scene: main camera, a camera-space canvas (1 unit = 1 screen pixel) holding Canvas/ShopCanvas and the
 // Map object with its scroll strip, the four shop buttons, four children with a Head, and the portrait window
@@ -15,20 +16,10 @@ public static class MapScene
         foreach (var s in Shops) EngineHost.RegisterScene(s, () => { });
     }
 
-    static T Ui<T>(string name, Transform parent, float w = 100, float h = 100) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        ((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
-        return typeof(T) == typeof(RectTransform) ? go.GetComponent<T>() : go.AddComponent<T>();
-    }
-
     public static Map Build()
     {
-        new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.transform.position = new Vector3(0, 0, -10);
-        var canvas = (RectTransform)Scenes.Canvas().transform;
-        canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
-        canvas.localScale = Vector3.one * (10f / Screen.height);
+        Camera();
+        var canvas = Canvas();
 
         var map = Ui<Map>("Map", canvas, Screen.width, Screen.height);
         map.scrollRect = Ui<RectTransform>("ScrollView", map.transform, Screen.width, Screen.height);

@@ -4,6 +4,8 @@ using System.Text.RegularExpressions;
 using R = Module2_RoseIceCream;
 using UnityEngine;
 using UnityEngine.UI;
+using static HomeStoreScene;
+using static Scenes;
 
 // The host's part for the Rose module: scene "RoseIceCream" with Steps/Step1 ... Steps/Step9 and Steps/StepEat, the
 // children and inspector fields each step reads, the overlay's next button, CanvasLock, the cameras and the prefabs.
@@ -50,7 +52,7 @@ public static class RoseScene
             {
                 case '-': go.SetActive(false); break;
                 case 'r': go.AddComponent<SpriteRenderer>(); break;
-                case 's': go.AddComponent<SpriteRenderer>().sprite = White(); break;
+                case 's': go.AddComponent<SpriteRenderer>().sprite = ToolScene.Solid(); break;
                 case 'a': go.AddComponent<DynamicAsset>(); break;
                 case 'e': go.AddComponent<EllipseLinearAction>().enabled = false; break;
                 case 'm': go.AddComponent<Animator>(); break;
@@ -71,35 +73,9 @@ public static class RoseScene
         return go;
     }
 
-    static BoxCollider2D Collider(GameObject go) => go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
-
-    static void Set(object target, string field, object value)
-    {
-        var f = target.GetType().GetField(field);
-        if (value is GameObject go && f.FieldType != typeof(GameObject)) value = go.GetComponent(f.FieldType);
-        f.SetValue(target, value);
-    }
-
-    static Sprite White()
-    {
-        var tex = new Texture2D(100, 100);
-        tex.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 100 * 100).ToArray());
-        return Sprite.Create(tex, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 100);
-    }
-
-    static GameObject Ui(string name, Transform parent, params Type[] types) => HomeStoreScene.Ui(name, parent, types);
-
     public static void Build()
     {
-        var canvas = Scenes.Canvas();
-        var ui = Ui("GameUI", canvas.transform).AddComponent<GameUIController>();
-        ui.btnNext = (RectTransform)Ui("BtnNext", ui.transform, typeof(Image)).transform;
-        ui.btnNext.GetComponent<Image>().raycastTarget = false;
-        ui.btnNext.gameObject.SetActive(false);
-        Ui("CanvasLock", null);
-        new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.transform.position = new Vector3(0, 0, -10);
-        var captureCamera = new GameObject("CaptureCamera").AddComponent<Camera>();
-        captureCamera.cullingMask = 1 << LayerMask.NameToLayer("ScreenShot");
+        var captureCamera = ModuleOverlay();
 
         var module = new GameObject("RoseIceCream").AddComponent<RoseIceCream>();
         var steps = new GameObject("Steps").transform;
@@ -138,12 +114,7 @@ public static class RoseScene
     // reward for the booth (raised here, as the ad SDK would) unlocks it.
     public static RoseIceCream Load()
     {
-        HomeStoreScene.Prefabs();
-        EngineHost.Build(() =>
-        {
-            EngineHost.RegisterPrefab("Prefabs/Finger/finger", new GameObject("finger", typeof(SpriteRenderer)));
-            EngineHost.RegisterPrefab("Particle2/Prefab/Bit", new GameObject("Bit", typeof(Particle2DSystem)));
-        });
+        ModulePrefabs("Bit");
         EngineHost.RegisterScene("RoseIceCream", Build);
         EngineHost.LoadScene("RoseIceCream");
         EngineHost.RunSeconds(0.6f);
@@ -156,10 +127,8 @@ public static class RoseScene
     // The user's finger on a sprite: pressed on it for a frame, then lifted (a tap, or a drag dropped in place).
     public static void Touch(string path)
     {
-        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(Step(path).position), true);
-        EngineHost.Frame();
-        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(Step(path).position), false);
-        EngineHost.Frame();
+        Pointer(Step(path).position, true);
+        Pointer(Step(path).position, false);
     }
 
     // The overlay's next button, once it has slid in and takes clicks.

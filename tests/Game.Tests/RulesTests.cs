@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 // The rules of the game's managers and input components: rights and purchases (IapManager, UnlockManager),
 // Messenger, ScheduleManager, the screen lock, BasePopUp, SpriteDrag, SpriteTouch and DynamicAsset.
@@ -167,18 +168,6 @@ public class RulesTests : EngineTest
         go.transform.position = position;
         go.GetComponent<SpriteRenderer>().sortingOrder = order;
         return go.AddComponent<T>();
-    }
-
-    static void Pointer(Vector3 world, bool pressed)
-    {
-        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(world), pressed);
-        EngineHost.Frame();
-    }
-
-    static void Tap(Vector3 world)
-    {
-        Pointer(world, true);
-        Pointer(world, false);
     }
 
     // ---- UIManager screen lock ----

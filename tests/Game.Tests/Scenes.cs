@@ -1,7 +1,10 @@
+using System;
 using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
 
 // The host's part in the tests: the objects that the game's scenes would hold, with the names, components and
-// inspector fields that the code looks up.
+// inspector fields that the code looks up; and the user's pointer and waiting, as the scene tests drive them.
 public static class Scenes
 {
     public static GameObject Canvas()
@@ -21,5 +24,81 @@ public static class Scenes
         var home = new GameObject("Home").AddComponent<Home>();
         home.btnPlay = btnPlay;
         return home;
+    }
+
+    // The overlay under the canvas: GameUI with its next button, hidden and not taking clicks.
+    public static GameUIController GameUI(Transform canvas)
+    {
+        var ui = HomeStoreScene.Ui("GameUI", canvas).AddComponent<GameUIController>();
+        ui.btnNext = (RectTransform)HomeStoreScene.Ui("BtnNext", ui.transform, typeof(Image)).transform;
+        ui.btnNext.GetComponent<Image>().raycastTarget = false;
+        ui.btnNext.gameObject.SetActive(false);
+        return ui;
+    }
+
+    // The camera that the captures render through: it sees only the ScreenShot layer.
+    public static Camera CaptureCamera()
+    {
+        var captureCamera = new GameObject("CaptureCamera").AddComponent<Camera>();
+        captureCamera.cullingMask = 1 << LayerMask.NameToLayer("ScreenShot");
+        return captureCamera;
+    }
+
+    // A module scene's frame: Canvas/ShopCanvas with the overlay, CanvasLock, the main camera and the capture camera
+    // (returned).
+    public static Camera ModuleOverlay()
+    {
+        GameUI(Canvas().transform);
+        HomeStoreScene.Ui("CanvasLock", null);
+        ToolScene.Camera();
+        return CaptureCamera();
+    }
+
+    // The prefabs a module loads: the stores and locks, the hint finger and the named particles.
+    public static void ModulePrefabs(params string[] particles)
+    {
+        HomeStoreScene.Prefabs();
+        EngineHost.Build(() =>
+        {
+            EngineHost.RegisterPrefab("Prefabs/Finger/finger", new GameObject("finger", typeof(SpriteRenderer)));
+            foreach (var name in particles)
+                EngineHost.RegisterPrefab("Particle2/Prefab/" + name, new GameObject(name, typeof(Particle2DSystem)));
+        });
+    }
+
+    public static BoxCollider2D Collider(GameObject go) => go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
+
+    // Sets the target's inspector field; a GameObject given for a component field gives its component of that type.
+    public static void Set(object target, string field, object value)
+    {
+        var f = target.GetType().GetField(field);
+        if (value is GameObject go && f.FieldType != typeof(GameObject)) value = go.GetComponent(f.FieldType);
+        f.SetValue(target, value);
+    }
+
+    // ---- The user ----
+
+    // Runs frames until done, failing once the given seconds have passed.
+    public static void Until(Func<bool> done, float seconds = 40)
+    {
+        for (float t = 0; !done(); t += EngineHost.DeltaTime)
+        {
+            Assert.True(t < seconds, "timed out");
+            EngineHost.Frame();
+        }
+    }
+
+    // The pointer held (or released) at a world point for the given frames.
+    public static void Pointer(Vector3 world, bool pressed, int frames = 1)
+    {
+        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(world), pressed);
+        EngineHost.RunFrames(frames);
+    }
+
+    // Pressed at a world point for a frame, then lifted there.
+    public static void Tap(Vector3 world)
+    {
+        Pointer(world, true);
+        Pointer(world, false);
     }
 }

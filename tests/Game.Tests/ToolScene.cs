@@ -53,8 +53,7 @@ public static class ToolScene
     // The pointer held (or released) at a world point for one frame.
     public static void Pointer(float x, float y, bool pressed = true)
     {
-        EngineHost.SetPointer(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(x, y, 0)), pressed);
-        EngineHost.Frame();
+        Scenes.Pointer(new Vector3(x, y, 0), pressed);
     }
 
     public static void Tap(float x, float y)

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 // The host's part for scene "UnicornSundaeIceCream": the module's steps as the scene holds them, and a user playing it.
 // Objects are written "path:Kinds@x,y": path under the step, one letter per component (lower case: added disabled,
@@ -191,26 +192,20 @@ public sealed class Unicorn
 
     public static void Wait(float seconds) => EngineHost.RunSeconds(seconds);
 
-    static void Point(Vector3 world, bool down)
-    {
-        EngineHost.SetPointer(Camera.main.WorldToScreenPoint(world), down);
-        EngineHost.Frame();
-    }
-
     public void Tap(string path) => Tap(Find(path).gameObject);
     public void Tap(GameObject go)
     {
-        Point(go.transform.position, true);
-        Point(go.transform.position, false);
+        Pointer(go.transform.position, true);
+        Pointer(go.transform.position, false);
     }
 
     // Presses on the object, moves to `to` and holds there `hold` seconds, then lets go.
     public void Drag(GameObject go, Vector3 to, float hold = 0)
     {
-        Point(go.transform.position, true);
-        Point(to, true);
+        Pointer(go.transform.position, true);
+        Pointer(to, true);
         Wait(hold);
-        Point(to, false);
+        Pointer(to, false);
     }
 
     public void Next(string expected)
