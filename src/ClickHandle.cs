@@ -41,7 +41,7 @@ public abstract class ClickHandle : MonoBehaviour
         return false;
     }
 
-    public virtual void ShowLock()
+    protected virtual void ShowLock()
     {
         if (lockPrefab == null)
         {

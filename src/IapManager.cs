@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Who owns which item, and the purchases. An item is owned when it is free (the first two of
-/// each type, and an item without index), when its right was set (by a reward video or a
+/// each type, and a handle without item: ClickHandle's unset index -100), when its right was set (by a reward video or a
 /// purchase), when the full version was bought, or when the bundle of its type was bought: Food
 /// types come with all_level, Deco types with all_content; the booths (eShop) only with the full
 /// version. Purchases and restores of the game's products are saved through UnlockManager, and
@@ -12,6 +12,7 @@ using UnityEngine;
 public class IapManager : MonoBehaviour
 {
     private const int FREE_ITEM_COUNT = 2;
+    private const int NO_ITEM_INDEX = -100;
 
     private static readonly ItemType[] foodTypes =
     {
@@ -82,7 +83,7 @@ public class IapManager : MonoBehaviour
 
     public bool CheckRights(ItemType type, int itemIdx)
     {
-        if (itemIdx < FREE_ITEM_COUNT)
+        if (itemIdx == NO_ITEM_INDEX || (itemIdx >= 0 && itemIdx < FREE_ITEM_COUNT))
         {
             return true;
         }

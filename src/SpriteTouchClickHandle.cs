@@ -77,7 +77,7 @@ public class SpriteTouchClickHandle : ClickHandle
 	/// <summary>
 	/// Shows the lock.
 	/// </summary>
-	public override void ShowLock()
+	protected override void ShowLock()
 	{
 	}
 

@@ -128,8 +128,17 @@ public class UIManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Opens no second mini store while one is open under parent: a locked item's press and click
+    /// both ask for it.
+    /// </summary>
     public static void ShowMiniStoreUI(Transform parent, ClickHandle clickHandle, bool isDeco)
     {
+        if (parent.GetComponentInChildren<MiniStoreUI>() != null)
+        {
+            return;
+        }
+
         GameObject uiPrefab = CreateStoreUI("Prefabs/MiniStore", parent);
         if (uiPrefab == null)
         {

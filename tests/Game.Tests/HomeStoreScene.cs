@@ -33,6 +33,7 @@ public static class HomeStoreScene
         // The mini store offers the foods bundle; its decorations button shows only for a decoration.
         Store("Prefabs/MiniStore", "BtnMainShop", "BtnGetitFree").transform.Find("BtnBuyDeco").gameObject.SetActive(false);
         EngineHost.RegisterPrefab("Prefabs/Lock", Ui("Lock", null, typeof(Image)));
+        EngineHost.RegisterPrefab("Prefabs/LockGame", new GameObject("LockGame", typeof(SpriteRenderer)));
         EngineHost.RegisterPrefab("Prefabs/ShopLock", Ui("ShopLock", null, typeof(Image), typeof(Button)));
         EngineHost.RegisterPrefab("BlockLayer", Ui("BlockLayer", null, typeof(Image), typeof(BlockLayer)));
         EngineHost.RegisterPrefab("Prefabs/RateUsPopUp", Ui("RateUsPopUp", null, typeof(RateUsPopUp)));

@@ -172,14 +172,21 @@ public class MacaronTests : EngineTest
         Assert.Equal("macorn_ice_cream/step6/filling/2.png", Find("Step14/Spoon/MixInSpoon").GetComponent<DynamicAsset>().url);
     }
 
+    // The mixer machine is locked: one tap on it (its press and its click) opens one mini store; once the foods are
+    // bought it mixes.
     [Fact]
-    public void TheMixerMachineIsNotLockedAndMixesAsTheSpoonDoes()
+    public void TheLockedMixerOpensOneMiniStoreAndMixesOnceTheFoodsAreBought()
     {
         Jump("Step6");
         var s6 = Step<M.Step6>();
+        Assert.NotNull(s6.spoon1.transform.Find("[LOCK]"));
+        Tap(s6.spoon1);
+        Assert.Single(GameObject.Find("Canvas/ShopCanvas").GetComponentsInChildren<MiniStoreUI>());
+        PluginManager.Instance.OnPurchaseSuccessEvent(UnlockManager.all_level);
+        Tap(s6.spoon1);
         Mix("Spoon1");
         EngineHost.RunSeconds(0.5f);
-        Assert.Null(Find("Step6/Spoon1").transform.Find("[LOCK]"));
+        Assert.Null(s6.spoon1.transform.Find("[LOCK]"));
         Assert.Equal(new[] { "SetTrigger:Spooning1Start", "SetTrigger:Spooning1Stop" },
             Find("Step6/Spoon1/Spoon1_Working").GetComponent<Animator>().calls);
         Assert.True(Find("Step6/Progress/Star4").activeSelf);

@@ -33,7 +33,7 @@ public class RulesTests : EngineTest
     [InlineData(ItemType.eUnicornDecoCup, 1, true)]
     [InlineData(ItemType.eShop, -100, true)]
     [InlineData(ItemType.eShop, 2, false)]
-    [InlineData(ItemType.eMacaronFoodIcecream, 2, false)]
+    [InlineData(ItemType.eIcecreamFoodMixMachine, -1, false)] // the automatic machines are locked at -1
     public void OnlyTheFirstTwoOfATypeAndItemsWithoutIndexAreFree(ItemType type, int index, bool owned)
     {
         Assert.Equal(owned, Iap.CheckRights(type, index));
