@@ -65,7 +65,7 @@ public static class ClassicScene
             "Tool/Decorations=decorationBase;Tool/Decorations/Ice#5:-ra;Tool/Decorations/icing@0,0.6:-ra;Sorts:u=sortParent;" +
             "Sorts/Icing:uq;Sorts/Syrup:uq;Sorts/Sprinkles:uq;Sorts/Fruit:uq;Sorts/Candy:uq;Sorts/Coating:uq;" +
             "ScrollRect@0,4:u=scrollRect;ScrollRect/ItemsParent:u=itemsParent;ScrollRect/ScrollItem@60,0:-uq=scrollItem;" +
-            "ScrollRect/ScrollItem/Icon:ui;Capture:C=decorationCapture"),
+            "ScrollRect/ScrollItem/Icon:ui;DrawSprinkles=drawSprinkles;Capture:C=decorationCapture"),
         ("StepEat", typeof(StepEatFood), "SmallFood:-=smallFood;SmallFood/Food/Base:r;SmallFood/Food/Decoration:r;Base:P;Decoration:P;" +
             "Capture:C=screenCaptureRect;BtnEat:u=BtnEat;BtnServe:u=BtnServe;EatAgain:-u=eatAgain;TapEat:-u=tapEat"),
     };
@@ -168,6 +168,7 @@ public static class ClassicScene
         var s9 = S<Step9>();
         ((RectTransform)s9.scrollRect).sizeDelta = new Vector2(1000, 200);
         s9.itemsParent.gameObject.AddComponent<GridLayoutGroup>();
+        s9.drawSprinkles.gameObject.AddComponent<DrawSprinkle>();
         s9.iceBase.GetComponent<SpriteRenderer>().sprite = SpriteLoader.LoadSprite("Image/icecream_cut/8/cone_ice/1");
         Find("Step9/Tool/Decorations/icing").GetComponent<DynamicAsset>().url = "icecream_cut/19/decoration/icing/icing0.png";
         var eat = S<StepEatFood>();

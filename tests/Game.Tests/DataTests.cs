@@ -132,7 +132,8 @@ public class DataTests : EngineTest
         RunSeconds(0.5f);
 
         Assert.Equal((1, true), (told, page.isPreloaded));
-        Assert.Equal(new[] { Sprinkles + "/sprinkles1_1", Sprinkles + "/sprinkles1_2", "Image/photo.png" }, page.loadedSprite.Keys.OrderBy(k => k, StringComparer.Ordinal));
+        Assert.Equal(new[] { Sprinkles + "/sprinkles1_1", Sprinkles + "/sprinkles1_2", Sprinkles + "/sprinkles2_1", Sprinkles + "/sprinkles2_2",
+            "Image/photo.png" }, page.loadedSprite.Keys.OrderBy(k => k, StringComparer.Ordinal));
         Assert.Equal(new[] { Sprinkles, Sprinkles + "/sprinkles1_2", "Image/photo.png" }, page.loadedTexture2D.Keys.OrderBy(k => k, StringComparer.Ordinal));
         Assert.Equal(new Vector3(0, 0.5f, 0), page.loadedSprite["Image/photo.png"].bounds.center);
         Assert.True(Logged("Couldn't open file"));

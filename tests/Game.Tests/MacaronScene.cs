@@ -48,7 +48,7 @@ public static class MacaronScene
         (typeof(M.Step15), "Mix@0,-1:r=mixInLittleBowl;LittleBowl@0,-2=littleBowl;LittleBowl/Bottom:ra=rollBottom;" +
             "LittleBowl/Up@8,2:dra=rollTop;LittleBowl/Filling:ra"),
         (typeof(M.Step16), "Canvas;Canvas/DragRect:u;Tool;Tool/LittleBowl=foodBase;Tool/LittleBowl/Bottom:ra;Tool/LittleBowl/Up:ra;" +
-            "Tool/LittleBowl/Filling:ra;Tool/Decoration=decorationBase;Tool/Decoration/syrup:-ra;Tool/Box:-ra=boxbase;" +
+            "Tool/LittleBowl/Filling:ra;Tool/Decoration=decorationBase;Tool/Decoration/syrup:-ra;Tool/box:-ra=boxbase;" +
             "Tool/BoxBack=boxback;DrawSprinkles=drawSprinkles;Capture:C=decorationCapture"),
         (typeof(StepEatFood), "SmallFood=smallFood;SmallFood/Food;SmallFood/Base:r;SmallFood/Decoration:r;SmallFood/Box:r;" +
             "SmallFood/BoxBack:r;Base:P;Decoration:P;Box:P;BoxBack:P;Capture:C=screenCaptureRect;BtnEat=BtnEat;BtnServe=BtnServe;" +
@@ -144,6 +144,9 @@ public static class MacaronScene
         Scroll(step16);
         ((RectTransform)Find("Step16/Canvas/DragRect")).sizeDelta = new Vector2(20, 20);
         Find("Step16/Tool/Decoration/syrup").GetComponent<DynamicAsset>().url = "macorn_ice_cream/step7/syrup/syrup1.png";
+        Find("Step16/Tool/box").GetComponent<DynamicAsset>().url = "macorn_ice_cream/step7/box/box1.png";
+        Find("Step16/DrawSprinkles").gameObject.AddComponent<DrawSprinkle>();
+        Sorts(Find("Step16/Canvas"), step16.OnSortToggle, "Sprinkles", "Box", "Syrup");
         Find("Step16/Tool/LittleBowl/Bottom").GetComponent<SpriteRenderer>().sprite = ToolScene.Solid();
         foreach (var capture in module.GetComponentsInChildren<ScreenCaptureRect>(true))
         {

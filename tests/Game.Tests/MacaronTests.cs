@@ -119,6 +119,7 @@ public class MacaronTests : EngineTest
         Next();
         Drag(Step<M.Step15>().rollTop, new Vector3(0, 0));
         Next();
+        EachSortListsTwo(Find("Step16/Canvas/Sorts").transform, Find("Step16/ScrollRect/ItemsParent").transform);
         Toggle("Step16", "0");
         Next();
 

@@ -107,6 +107,7 @@ public static class RoseScene
         Find("Step9/Canvas/ScrollItem/Icon").gameObject.AddComponent<Image>();
         Find("Step9/Canvas/ScrollRect/ItemsParent").gameObject.AddComponent<GridLayoutGroup>();
         Find("Step9/DrawSprinkles").gameObject.AddComponent<DrawSprinkle>();
+        Sorts(Find("Step9/Canvas"), Find("Step9").GetComponent<R.Step9>().OnSortToggle, "Syrup", "Sprinkles", "Fruit", "Candy", "Coating", "Icing");
         Find("Step9/Tool/Cone/icing").GetComponent<DynamicAsset>().url = "icecream_cut/19/decoration/icing/icing0.png";
     }
 

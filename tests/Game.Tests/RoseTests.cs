@@ -89,6 +89,7 @@ public class RoseTests : EngineTest
     {
         Load();
         Show("Step9");
+        Scenes.EachSortListsTwo(Step("Step9/Canvas/Sorts"), Step("Step9/Canvas/ScrollRect/ItemsParent"));
         var item = Step("Step9/Canvas/ScrollRect/ItemsParent/0");
         Assert.NotNull(item.Find("Icon").GetComponent<Image>().sprite);
 

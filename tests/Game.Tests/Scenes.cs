@@ -66,6 +66,18 @@ public static class Scenes
         });
     }
 
+    // A decorating step's category toggles under parent/Sorts, each bound to the step's OnSortToggle with itself, as the
+    // scene binds them.
+    public static void Sorts(Transform parent, UnityEngine.Events.UnityAction<Toggle> onSort, params string[] names)
+    {
+        var sorts = HomeStoreScene.Ui("Sorts", parent).transform;
+        foreach (var name in names)
+        {
+            var toggle = HomeStoreScene.Ui(name, sorts, typeof(Toggle)).GetComponent<Toggle>();
+            toggle.onValueChanged.AddListener(_ => onSort(toggle));
+        }
+    }
+
     public static BoxCollider2D Collider(GameObject go) => go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
 
     // Sets the target's inspector field; a GameObject given for a component field gives its component of that type.
@@ -93,6 +105,16 @@ public static class Scenes
     {
         EngineHost.SetPointer(Camera.main.WorldToScreenPoint(world), pressed);
         EngineHost.RunFrames(frames);
+    }
+
+    // Turns the category toggles under sorts on in turn: each lists at least two items.
+    public static void EachSortListsTwo(Transform sorts, Transform items)
+    {
+        foreach (Transform sort in sorts)
+        {
+            sort.GetComponent<Toggle>().isOn = true;
+            Assert.True(items.childCount >= 2, sort.name);
+        }
     }
 
     // Pressed at a world point for a frame, then lifted there.

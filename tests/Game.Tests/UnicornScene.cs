@@ -160,6 +160,7 @@ public sealed class Unicorn
         eat.GetComponent<M.StepEatFood>().eatItems = new[] { spoonEat.transform };
         var step8 = u.Steps.Find("Step8").GetComponent<M.Step8>();
         step8.blender1.GetComponent<Button>().onClick.AddListener(() => step8.OnClickSingle(step8.blender1));
+        Sorts(u.Steps.Find("Step13/Canvas"), u.Get<M.Step13>("Step13").OnSortToggle, "Candy", "Sprinkles", "Fruit");
         module.AddComponent<UnicornSundaeIceCream>();
         return u;
     }
@@ -290,7 +291,7 @@ public sealed class Unicorn
         Wait(0.6f);
     }
 
-    // Step11 (ice), Step12 (ice cream), Step13 (first fruit) up to StepEat.
+    // Step11 (ice), Step12 (ice cream), Step13 (each decoration lists two; the first fruit) up to StepEat.
     public void Finish()
     {
         Wait(1.1f);
@@ -301,6 +302,7 @@ public sealed class Unicorn
         Tap("Step12/Scoop");
         Wait(3.6f);
         Next("Step13");
+        EachSortListsTwo(Find("Step13/Canvas/Sorts"), Find("Step13/Canvas/scrollRect/itemsParent"));
         Pick("Step13", 0);
         Wait(0.6f);
         Next("StepEat");
