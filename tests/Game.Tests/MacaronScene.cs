@@ -93,7 +93,7 @@ public static class MacaronScene
     static void Scroll(MonoBehaviour step)
     {
         var view = Ui("ScrollRect", step.transform);
-        ((RectTransform)view.transform).sizeDelta = new Vector2(100000, 200);
+        ((RectTransform)view.transform).sizeDelta = new Vector2(1000, 200);
         var item = Ui("ScrollItem", step.transform, typeof(Toggle));
         Ui("Icon", item.transform, typeof(Image));
         Ui("Checkmark", Ui("Background", item.transform).transform, typeof(Image));

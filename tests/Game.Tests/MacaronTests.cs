@@ -173,6 +173,16 @@ public class MacaronTests : EngineTest
         Assert.Equal("macorn_ice_cream/step6/filling/2.png", Find("Step14/Spoon/MixInSpoon").GetComponent<DynamicAsset>().url);
     }
 
+    // A syrup picked once Step16's list has slid to the view's left edge is taken.
+    [Fact]
+    public void ADecorationPickedAfterTheListHasScrolledIsTaken()
+    {
+        Jump("Step16");
+        EngineHost.RunSeconds(2.5f);
+        Toggle("Step16", "1");
+        Assert.NotNull(Find("Step16/Tool/Decoration/syrup(Clone)").GetComponent<SpriteRenderer>().sprite);
+    }
+
     [Fact]
     public void TheMixerMachineIsNotLockedAndMixesAsTheSpoonDoes()
     {
