@@ -119,6 +119,7 @@ public class MacaronTests : EngineTest
         Next();
         Drag(Step<M.Step15>().rollTop, new Vector3(0, 0));
         Next();
+        EachSortListsTwo(Find("Step16/Canvas/Sorts").transform, Find("Step16/ScrollRect/ItemsParent").transform);
         Toggle("Step16", "0");
         Next();
 
@@ -170,6 +171,16 @@ public class MacaronTests : EngineTest
         Next();
         Assert.Equal(2, Step<M.Step14>().mixIndex);
         Assert.Equal("macorn_ice_cream/step6/filling/2.png", Find("Step14/Spoon/MixInSpoon").GetComponent<DynamicAsset>().url);
+    }
+
+    // A syrup picked once Step16's list has slid to the view's left edge is taken.
+    [Fact]
+    public void ADecorationPickedAfterTheListHasScrolledIsTaken()
+    {
+        Jump("Step16");
+        EngineHost.RunSeconds(2.5f);
+        Toggle("Step16", "1");
+        Assert.NotNull(Find("Step16/Tool/Decoration/syrup(Clone)").GetComponent<SpriteRenderer>().sprite);
     }
 
     // The mixer machine is locked: one tap on it (its press and its click) opens one mini store; once the foods are
