@@ -34,7 +34,7 @@ public class MapTests : EngineTest
 
         var btn = map.itemsParent.transform.Find(button);
         float y = btn.position.y;
-        btn.GetComponent<Button>().onClick.Invoke();
+        Scenes.Tap(btn.position);
         EngineHost.RunSeconds(0.13f);
         Assert.True(btn.position.y > y + 0.5f);
         Assert.True(UIManager.IsLocked);

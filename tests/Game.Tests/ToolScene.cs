@@ -1,8 +1,8 @@
 using System;
 using UnityEngine;
 
-// The host's part for the tool and component tests: main camera (ortho 5, z -10), a camera-space canvas
-// (1 unit = 76.8 px, as the screen), scene objects with their components, the pointer and touches.
+// The host's part for the tool and component tests: main camera (ortho 5, z -10), a camera-space canvas with its
+// GraphicRaycaster (1 unit = 76.8 px, as the screen), scene objects with their components, the pointer and touches.
 public static class ToolScene
 {
     public static Camera Camera(string name = "Main Camera", string tag = "MainCamera")
@@ -15,6 +15,8 @@ public static class ToolScene
     public static RectTransform Canvas()
     {
         var canvas = (RectTransform)Scenes.Canvas().transform;
+        canvas.gameObject.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
+        canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
         canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
         canvas.localScale = Vector3.one * (10f / Screen.height);
         return canvas;
