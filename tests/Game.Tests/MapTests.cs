@@ -46,6 +46,23 @@ public class MapTests : EngineTest
     }
 
     [Fact]
+    public void ShopButtonsPressedDuringTheMapsLockOrAfterAShopWasChosenStartNothing()
+    {
+        var map = MapScene.Load();
+        var rose = map.itemsParent.transform.Find("BtnRose");
+        EngineHost.RunSeconds(1f);
+        Scenes.Tap(rose.position);
+        EngineHost.RunSeconds(4.5f);
+        Scenes.Tap(map.itemsParent.transform.Find("BtnMacaron").position);
+        EngineHost.RunSeconds(0.3f);
+        Scenes.Tap(rose.position);
+
+        Scenes.Until(() => EngineHost.ActiveScene != "Map");
+        Assert.Equal("MacaronIceCreamSandwich", EngineHost.ActiveScene);
+        Assert.False(Logged("Rose ice cream"));
+    }
+
+    [Fact]
     public void AFacePhotoIsSavedAsAFilePutOnTheHeadAndRestoredOnTheNextMapStart()
     {
         var map = MapScene.Load();
