@@ -34,7 +34,7 @@ public class MapTests : EngineTest
 
         var btn = map.itemsParent.transform.Find(button);
         float y = btn.position.y;
-        btn.GetComponent<Button>().onClick.Invoke();
+        Scenes.Tap(btn.position);
         EngineHost.RunSeconds(0.13f);
         Assert.True(btn.position.y > y + 0.5f);
         Assert.True(UIManager.IsLocked);
@@ -43,6 +43,23 @@ public class MapTests : EngineTest
         Assert.Equal("Map", EngineHost.ActiveScene);
         EngineHost.RunSeconds(0.2f);
         Assert.Equal(MapScene.Shops[shop], EngineHost.ActiveScene);
+    }
+
+    [Fact]
+    public void ShopButtonsPressedDuringTheMapsLockOrAfterAShopWasChosenStartNothing()
+    {
+        var map = MapScene.Load();
+        var rose = map.itemsParent.transform.Find("BtnRose");
+        EngineHost.RunSeconds(1f);
+        Scenes.Tap(rose.position);
+        EngineHost.RunSeconds(4.5f);
+        Scenes.Tap(map.itemsParent.transform.Find("BtnMacaron").position);
+        EngineHost.RunSeconds(0.3f);
+        Scenes.Tap(rose.position);
+
+        Scenes.Until(() => EngineHost.ActiveScene != "Map");
+        Assert.Equal("MacaronIceCreamSandwich", EngineHost.ActiveScene);
+        Assert.False(Logged("Rose ice cream"));
     }
 
     [Fact]
