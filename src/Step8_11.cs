@@ -32,6 +32,7 @@ public class Step8_11 : StepBase
     }
     protected override void Comeout()
     {
+        _nextButtonClick -= nextButtonClick;
         _nextButtonClick += nextButtonClick;
         string topIceCreamName = GetComponentInParent<ClassicIceCream>().newIcecreamName;
         if (topIceCreamName.Length > 0)

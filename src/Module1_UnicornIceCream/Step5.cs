@@ -48,6 +48,7 @@ namespace Module1_UnicornIceCream
             progress.GetComponent<Slider>().value = 0;
 
             PutMoldToMachine();
+            _nextButtonClick -= nextButtonClick;
             _nextButtonClick += nextButtonClick;
         }
 

@@ -263,6 +263,7 @@ public class ClassicTests : EngineTest
         Next();
         Assert.True(Find("Step8").activeSelf);
         Assert.False(Find("Step8_11").activeSelf);
+        Assert.Single(EngineHost.Log, l => l.Contains("Step8::OnIceCreamMakeDone"));
     }
 
     [Fact]

@@ -133,6 +133,7 @@ public class UnicornTests : EngineTest
         Assert.False(u.Find("Step5/statesOk").gameObject.activeSelf);
         u.Freeze(0.75f);
         u.Next("Step6");
+        Assert.Single(EngineHost.Log, l => l.StartsWith("goStep1: 6"));
     }
 
     [Fact]
