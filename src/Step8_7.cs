@@ -60,6 +60,7 @@ public class Step8_7 : StepBase
 			int idx = icecreamColors [i];
 			GameObject item = itemsParent.Find (idx + "").gameObject;
 			item.SetActive (true);
+			item.GetComponent<Button> ().onClick.RemoveAllListeners ();
 			item.GetComponent<Button> ().onClick.AddListener (() => OnColorBtnAction (item));
 
 		}

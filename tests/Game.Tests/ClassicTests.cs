@@ -228,6 +228,17 @@ public class ClassicTests : EngineTest
         Assert.Equal(spoon == "Spoon1" ? "" : "icecream_cut/4-5/spoon-.png", s4.spoon2.GetComponent<DynamicAsset>().url);
     }
 
+    // Step8_7 opened again for a second flavour: one press of a colour is taken once.
+    [Fact]
+    public void Step8_7TakesAColourPressOnceWhenOpenedAgain()
+    {
+        Jump("Step8_7");
+        Find("Step8_7").SetActive(false);
+        Find("Step8_7").SetActive(true);
+        Find("Step8_7/ScrollRect/Items/2").GetComponent<Button>().onClick.Invoke();
+        Assert.Single(EngineHost.Log, l => l.Contains("color index: 2"));
+    }
+
     // The freezer is stopped inside 70-85% (frozen: next) or later (the ice cracks: the mold comes out and it starts over).
     [Theory]
     [InlineData(0.75f)]
