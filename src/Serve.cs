@@ -80,7 +80,7 @@ public class Serve : StepBase
         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Pick up coins.mp3"));
         int moneyRound = Random.Range(3, 6);
         Debug.Log("GiveMoney: " + moneyRound);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < moneyRound; i++)
         {
             var obj = Instantiate(moneyPrefab);
             obj.name = "Money";
