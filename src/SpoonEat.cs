@@ -56,7 +56,7 @@ public class SpoonEat : MonoBehaviour
     /// </summary>
     public void Spoon(Vector3 pos)
     {
-        if (painter)
+        if (painter && enableEat)
         {
             painter.ClickDraw(pos, null, null, painter.brushScale);
             painter.EndDraw();

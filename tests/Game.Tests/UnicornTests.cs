@@ -78,6 +78,8 @@ public class UnicornTests : EngineTest
         Assert.False(spoonEat.enableEat);
         Assert.True(u.NextShown);
         Assert.True(eat.eatAgain.gameObject.activeSelf);
+        u.Bite(); // the spoon dragged again after the food is eaten eats nothing
+        Assert.Equal(0, Opaque(u));
 
         eat.OnClickEatAgain();
         Assert.Equal(whole, Opaque(u));
