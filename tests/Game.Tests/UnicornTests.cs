@@ -93,6 +93,27 @@ public class UnicornTests : EngineTest
         Assert.Equal("Map", EngineHost.ActiveScene);
     }
 
+    // A fruit beside the ice cream is left after the spoon's three bites; next is shown and leads to the Map.
+    [Fact]
+    public void NextAfterThreeBitesLeadsToTheMapThoughAFruitIsLeft()
+    {
+        var u = Unicorn.Open();
+        u.PickCup(0);
+        u.Press(0, 2.5f);
+        u.Next("Step11");
+        var fruit = u.Find("Step13/Food/fruit");
+        (fruit.GetComponent<SpriteRenderer>().sprite, fruit.localPosition) = (Resources.Load<Sprite>("UI/UNICORN/1/cup0"), new Vector3(1.2f, 0));
+        u.Finish();
+        u.Get<M.StepEatFood>("StepEat").OnClickEatIt();
+        Unicorn.Wait(1.1f);
+        for (int i = 0; i < 3; i++) u.Bite();
+        Assert.True(u.Find("StepEat/eatStepBasePainter").GetComponent<SpoonEat>().enableEat);
+        Assert.True(u.NextShown);
+        u.UI.OnNextButtonClick();
+        EngineHost.Frame();
+        Assert.Equal("Map", EngineHost.ActiveScene);
+    }
+
     // Step8: Blender1 is the hand crusher of Step9_1, which mixes only while its crank is held and turned.
     [Fact]
     public void HandCrusherMixesOnlyWhileItsCrankIsTurned()
