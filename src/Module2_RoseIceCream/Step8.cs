@@ -102,7 +102,7 @@ namespace Module2_RoseIceCream
         {
             FingerScript.HideFinger(finger);
 
-            int index = int.Parse(go.name) + 1;
+            int index = int.Parse(go.name);
 
             UIManager.instance.LockScreen();
             var seq = DOTween.Sequence();

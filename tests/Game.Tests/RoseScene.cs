@@ -90,8 +90,8 @@ public static class RoseScene
         }
         Transform Find(string path) => steps.Find(path);
 
-        // Step8's flavours "0".."7" (UI buttons) and its capture into the eat step; Step9's world-space list (1 px = 0.01).
-        for (int i = 0; i < 8; i++) Ui(i.ToString(), Find("Step8/Canvas/Items"), typeof(Image), typeof(Button));
+        // Step8's flavours "1".."8" (UI buttons) and its capture into the eat step; Step9's world-space list (1 px = 0.01).
+        for (int i = 1; i <= 8; i++) Ui(i.ToString(), Find("Step8/Canvas/Items"), typeof(Image), typeof(Button));
         var step8 = Find("Step8").GetComponent<R.Step8>();
         foreach (var part in new[] { "Base", "Decoration" })
         {
