@@ -487,6 +487,7 @@ public class Map : MonoBehaviour {
         portraitImage.transform.localPosition = new Vector3( 0,57,0 );
         PhotoPreview.color = Color.clear;
         PhotoPreview.texture = null;
+        isSetContent = false;
         GlobalTouch.Instance.SetEnable(false);
     }
 

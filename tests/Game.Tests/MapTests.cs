@@ -66,6 +66,10 @@ public class MapTests : EngineTest
         Assert.Equal(300, head.texture.width);
         Assert.Same(head.texture, head.material.GetTexture("_FaceTex"));
         Assert.False(map.portraitWindow.gameObject.activeSelf);
+        map.OnClickAddPhoto(0); // OK without a photo for another head saves nothing
+        EngineHost.RunFrames(2);
+        map.okBtn.onClick.Invoke();
+        EngineHost.RunFrames(2);
 
         map = MapScene.Load();
         Assert.Equal(300, MapScene.Head(map, 2).texture.width);
