@@ -145,7 +145,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 
 	private float GetMaxY(Vector3[] pVector)
 	{ 
-		float fMax = 0.0f;
+		float fMax = pVector[0].y;
 		for (int i = 0; i < pVector.Length; i++)
 		{
 			if(pVector[i].y > fMax)

@@ -245,6 +245,16 @@ public class DecorationTests : EngineTest
         Clip(mat, "_ClipRect2", 3, 4, 6);
     }
 
+    // A turned mask below the origin with a negative height: _ClipRect2's y is its top corner.
+    [Fact]
+    public void MaskBelowTheOriginWithANegativeHeightClipsFromItsTop()
+    {
+        var mat = MaskMaterial();
+        Mask<SpriteMaskTweener>(mat, -20, 1, new Rect(0, 0, 1, -1.5f)).transform.position = new Vector3(-1, -2);
+        Frame();
+        Clip(mat, "_ClipRect2", -1.51303f, -2, -3.40954f);
+    }
+
     [Fact]
     public void RotatedMaskClipsItsTurnedCornersTweenerWaitsDelay()
     {
