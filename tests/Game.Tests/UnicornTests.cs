@@ -78,6 +78,8 @@ public class UnicornTests : EngineTest
         Assert.False(spoonEat.enableEat);
         Assert.True(u.NextShown);
         Assert.True(eat.eatAgain.gameObject.activeSelf);
+        u.Bite(); // the spoon dragged again after the food is eaten eats nothing
+        Assert.Equal(0, Opaque(u));
 
         eat.OnClickEatAgain();
         Assert.Equal(whole, Opaque(u));
@@ -86,6 +88,27 @@ public class UnicornTests : EngineTest
         Unicorn.Wait(1.1f);
         u.Bite();
         Assert.InRange(Opaque(u), 1, whole - 1);
+        u.UI.OnNextButtonClick();
+        EngineHost.Frame();
+        Assert.Equal("Map", EngineHost.ActiveScene);
+    }
+
+    // A fruit beside the ice cream is left after the spoon's three bites; next is shown and leads to the Map.
+    [Fact]
+    public void NextAfterThreeBitesLeadsToTheMapThoughAFruitIsLeft()
+    {
+        var u = Unicorn.Open();
+        u.PickCup(0);
+        u.Press(0, 2.5f);
+        u.Next("Step11");
+        var fruit = u.Find("Step13/Food/fruit");
+        (fruit.GetComponent<SpriteRenderer>().sprite, fruit.localPosition) = (Resources.Load<Sprite>("UI/UNICORN/1/cup0"), new Vector3(1.2f, 0));
+        u.Finish();
+        u.Get<M.StepEatFood>("StepEat").OnClickEatIt();
+        Unicorn.Wait(1.1f);
+        for (int i = 0; i < 3; i++) u.Bite();
+        Assert.True(u.Find("StepEat/eatStepBasePainter").GetComponent<SpoonEat>().enableEat);
+        Assert.True(u.NextShown);
         u.UI.OnNextButtonClick();
         EngineHost.Frame();
         Assert.Equal("Map", EngineHost.ActiveScene);
@@ -133,6 +156,7 @@ public class UnicornTests : EngineTest
         Assert.False(u.Find("Step5/statesOk").gameObject.activeSelf);
         u.Freeze(0.75f);
         u.Next("Step6");
+        Assert.Single(EngineHost.Log, l => l.StartsWith("goStep1: 6"));
     }
 
     [Fact]
