@@ -28,12 +28,12 @@ public class SpriteDrag : MonoBehaviour
     public Action<SpriteDrag> OnEndDragAction;
     public Action<SpriteDrag> OnTweenBackAction;
 
-    private static readonly List<SpriteDrag> s_drags = new List<SpriteDrag>();
+    private static readonly List<SpriteDrag> m_drags = new List<SpriteDrag>();
     /// <summary>
     /// The frame whose press picked a sprite up, so one press never picks up two.
     /// </summary>
-    private static int s_pressFrame = -1;
-    private static SpriteDrag s_pressOwner;
+    private static int m_pressFrame = -1;
+    private static SpriteDrag m_pressOwner;
 
     private bool m_isDragging;
     private Vector3 m_originPos;
@@ -42,12 +42,12 @@ public class SpriteDrag : MonoBehaviour
 
     void OnEnable()
     {
-        s_drags.Add(this);
+        m_drags.Add(this);
     }
 
     void OnDisable()
     {
-        s_drags.Remove(this);
+        m_drags.Remove(this);
         m_isDragging = false;
     }
 
@@ -55,7 +55,7 @@ public class SpriteDrag : MonoBehaviour
     {
         if (!m_isDragging)
         {
-            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && TopmostUnder(s_drags, PointerWorldPos()) == this)
+            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && TopmostUnder(m_drags, PointerWorldPos()) == this)
             {
                 BeginDrag();
             }
@@ -79,8 +79,8 @@ public class SpriteDrag : MonoBehaviour
             m_backTween = null;
         }
         m_isDragging = true;
-        s_pressFrame = Time.frameCount;
-        s_pressOwner = this;
+        m_pressFrame = Time.frameCount;
+        m_pressOwner = this;
         m_originPos = transform.position;
         Vector3 pointer = PointerWorldPos();
         m_grabOffset = new Vector3(m_originPos.x - pointer.x, m_originPos.y - pointer.y, 0);
@@ -180,7 +180,7 @@ public class SpriteDrag : MonoBehaviour
 
     private static bool PressTaken()
     {
-        return s_pressOwner != null && s_pressFrame == Time.frameCount;
+        return m_pressOwner != null && m_pressFrame == Time.frameCount;
     }
 
     internal static Vector3 PointerWorldPos()

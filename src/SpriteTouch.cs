@@ -23,23 +23,23 @@ public class SpriteTouch : MonoBehaviour
     protected UnityEvent m_onClick = new UnityEvent();
     public UnityEvent onClick { get { return m_onClick; } }
 
-    private static readonly List<SpriteTouch> s_touches = new List<SpriteTouch>();
+    private static readonly List<SpriteTouch> m_touches = new List<SpriteTouch>();
     /// <summary>
     /// The frame whose press was taken, so one press never goes to two sprites.
     /// </summary>
-    private static int s_pressFrame = -1;
-    private static SpriteTouch s_pressOwner;
+    private static int m_pressFrame = -1;
+    private static SpriteTouch m_pressOwner;
 
     private bool m_isDown;
 
     void OnEnable()
     {
-        s_touches.Add(this);
+        m_touches.Add(this);
     }
 
     void OnDisable()
     {
-        s_touches.Remove(this);
+        m_touches.Remove(this);
         m_isDown = false;
     }
 
@@ -47,11 +47,11 @@ public class SpriteTouch : MonoBehaviour
     {
         if (!m_isDown)
         {
-            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && SpriteDrag.TopmostUnder(s_touches, SpriteDrag.PointerWorldPos()) == this)
+            if (Input.GetMouseButtonDown(0) && !UIManager.IsLocked && !PressTaken() && SpriteDrag.TopmostUnder(m_touches, SpriteDrag.PointerWorldPos()) == this)
             {
                 m_isDown = true;
-                s_pressFrame = Time.frameCount;
-                s_pressOwner = this;
+                m_pressFrame = Time.frameCount;
+                m_pressOwner = this;
                 m_onDown.Invoke();
             }
             return;
@@ -70,6 +70,6 @@ public class SpriteTouch : MonoBehaviour
 
     private static bool PressTaken()
     {
-        return s_pressOwner != null && s_pressFrame == Time.frameCount;
+        return m_pressOwner != null && m_pressFrame == Time.frameCount;
     }
 }

@@ -11,11 +11,11 @@ public class UnlockManager
     public const string all_level = ConstDefine.IAPID_FOODS_GP;
     public const string no_ads = ConstDefine.IAPID_NO_ADS_GP;
 
-    const string kUnlockFullVersionKey = "UnlockFullVersion";
-    const string kUnlockAllContentKey = "UnlockAllContent";
-    const string kUnlockAllLevelKey = "UnlockAllLevel";
-    const string kRateusedKey = "Rateused";
-    const string kLvCompleteCountKey = "LvCompleteCount";
+    const string UNLOCK_FULL_VERSION_KEY = "UnlockFullVersion";
+    const string UNLOCK_ALL_CONTENT_KEY = "UnlockAllContent";
+    const string UNLOCK_ALL_LEVEL_KEY = "UnlockAllLevel";
+    const string RATEUSED_KEY = "Rateused";
+    const string LV_COMPLETE_COUNT_KEY = "LvCompleteCount";
 
     static UnlockManager inst;
 
@@ -37,32 +37,32 @@ public class UnlockManager
 
     public bool GetUnlockFullVersion()
     {
-        return PlayerPrefs.GetInt(kUnlockFullVersionKey, 0) == 1;
+        return PlayerPrefs.GetInt(UNLOCK_FULL_VERSION_KEY, 0) == 1;
     }
 
     public void SaveUnlockFullVersion()
     {
-        Save(kUnlockFullVersionKey, 1);
+        Save(UNLOCK_FULL_VERSION_KEY, 1);
     }
 
     public bool GetUnlockAllContent()
     {
-        return PlayerPrefs.GetInt(kUnlockAllContentKey, 0) == 1;
+        return PlayerPrefs.GetInt(UNLOCK_ALL_CONTENT_KEY, 0) == 1;
     }
 
     public void SaveUnlockAllContent()
     {
-        Save(kUnlockAllContentKey, 1);
+        Save(UNLOCK_ALL_CONTENT_KEY, 1);
     }
 
     public bool GetUnlockAllLevel()
     {
-        return PlayerPrefs.GetInt(kUnlockAllLevelKey, 0) == 1;
+        return PlayerPrefs.GetInt(UNLOCK_ALL_LEVEL_KEY, 0) == 1;
     }
 
     public void SaveUnlockAllLevel()
     {
-        Save(kUnlockAllLevelKey, 1);
+        Save(UNLOCK_ALL_LEVEL_KEY, 1);
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ public class UnlockManager
     /// </summary>
     public void SaveRateused()
     {
-        Save(kRateusedKey, 1);
+        Save(RATEUSED_KEY, 1);
     }
 
     /// <summary>
@@ -78,7 +78,7 @@ public class UnlockManager
     /// </summary>
     public void ResetLvCompleteCount()
     {
-        Save(kLvCompleteCountKey, 0);
+        Save(LV_COMPLETE_COUNT_KEY, 0);
     }
 
     void Save(string key, int value)
