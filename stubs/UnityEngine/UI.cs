@@ -20,8 +20,6 @@ namespace UnityEngine.Events
 
         private protected void AddCall(Delegate call) => m_Listeners.Add(call);
 
-        private protected void RemoveCall(Delegate call) => m_Listeners.RemoveAll(d => d.Equals(call));
-
         public void RemoveAllListeners() => m_Listeners.Clear();
 
         // A snapshot, so listeners added or removed while invoking take effect from the next Invoke.
@@ -49,7 +47,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
 
         public void Invoke()
         {
@@ -61,7 +58,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
 
         public void Invoke(T0 arg0)
         {
@@ -73,7 +69,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -316,27 +311,14 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>Setting isOn to a new value raises onValueChanged; in a group, turning one on turns the others off.</summary>
+    /// <summary>Setting isOn to a new value raises onValueChanged.</summary>
     public class Toggle : Selectable
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         private bool m_IsOn;
-        private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                if (m_Group != null) m_Group.Unregister(this);
-                m_Group = value;
-                if (m_Group != null) m_Group.Register(this);
-                if (m_Group != null && m_IsOn) m_Group.NotifyToggleOn(this);
-            }
-        }
 
         public bool isOn
         {
@@ -345,23 +327,8 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (value && m_Group != null) m_Group.NotifyToggleOn(this);
                 onValueChanged.Invoke(value);
             }
-        }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        private List<Toggle> m_Toggles = new List<Toggle>();
-
-        internal void Register(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
-        internal void Unregister(Toggle toggle) => m_Toggles.Remove(toggle);
-
-        internal void NotifyToggleOn(Toggle on)
-        {
-            foreach (var t in m_Toggles.ToArray())
-                if (t != on && t.isOn) t.isOn = false;
         }
     }
 
