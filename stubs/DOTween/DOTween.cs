@@ -121,7 +121,6 @@ namespace DG.Tweening
 
         public static Sequence Append(this Sequence s, Tween t) => s.AddTween(s.duration, t);
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) => s.AddTween(atPosition, t);
-        public static Sequence Join(this Sequence s, Tween t) => s.AddTween(s.lastInsert, t);
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => s.AddCallback(s.duration, callback);
         public static Sequence AppendInterval(this Sequence s, float interval) => s.AddInterval(interval);
     }

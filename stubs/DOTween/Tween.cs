@@ -171,7 +171,6 @@ namespace DG.Tweening
         }
 
         List<Item> items = new List<Item>();
-        internal float lastInsert;
 
         internal Sequence() => ease = Ease.Linear;
 
@@ -180,7 +179,6 @@ namespace DG.Tweening
             if (startedUp || !active || t == null || t == this || !t.active || t.nested || t.startedUp) return this;
             t.nested = true;
             if (t.loops < 0) t.loops = 1;
-            lastInsert = at;
             at += t.delay;
             t.delay = 0;
             items.Add(new Item { start = at, end = at + t.FullDuration, tween = t });
@@ -191,7 +189,6 @@ namespace DG.Tweening
         internal Sequence AddCallback(float at, TweenCallback callback)
         {
             if (startedUp || !active) return this;
-            lastInsert = at;
             items.Add(new Item { start = at, end = at, callback = callback });
             duration = Math.Max(duration, at);
             return this;
@@ -200,7 +197,6 @@ namespace DG.Tweening
         internal Sequence AddInterval(float interval)
         {
             if (startedUp || !active) return this;
-            lastInsert = duration;
             duration += interval;
             return this;
         }
