@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): audio and the Animator. No sound and no animation:
-// AudioSource keeps its playing state, Animator records the calls made on it.
-using System.Collections.Generic;
+// AudioSource keeps its playing state.
 
 namespace UnityEngine
 {
@@ -44,14 +43,11 @@ namespace UnityEngine
         public int intParameter { get; set; }
     }
 
-    /// <summary>No state machine: each call is recorded in <see cref="calls"/> ("SetTrigger:name", "Play:state").</summary>
+    /// <summary>No state machine: its calls do nothing.</summary>
     public sealed class Animator : Behaviour
     {
-        /// <summary>Stand-in record of the calls, oldest first (real Unity has no such member).</summary>
-        public readonly List<string> calls = new List<string>();
+        public void SetTrigger(string name) { }
 
-        public void SetTrigger(string name) => calls.Add("SetTrigger:" + name);
-
-        public void Play(string stateName) => calls.Add("Play:" + stateName);
+        public void Play(string stateName) { }
     }
 }

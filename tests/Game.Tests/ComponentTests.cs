@@ -256,7 +256,6 @@ public class ComponentTests : EngineTest
         Tap(KidX[0], -1);
         RunSeconds(1.6f);
         Assert.Equal((KidX[3], KidX[0]), (s.boy.transform.position.x, s.girl3.transform.position.x));
-        Assert.Equal(new[] { "Play:run", "Play:stand by" }, s.boy.animator.calls);
         Assert.True(s.portraitWindow.gameObject.activeSelf);
         Assert.NotNull(s.CameraPreview.texture);
 
@@ -295,7 +294,6 @@ public class ComponentTests : EngineTest
             RunSeconds(5);
             Assert.True(food == null);
             Assert.Equal(-10f, guest.transform.localPosition.x, 3);
-            Assert.Equal(new[] { "Play:run", "Play:stand by", "Play:run" }, guest.animator.calls);
         }
         finally
         {

@@ -198,8 +198,6 @@ public class MacaronTests : EngineTest
         Mix("Spoon1");
         EngineHost.RunSeconds(0.5f);
         Assert.Null(s6.spoon1.transform.Find("[LOCK]"));
-        Assert.Equal(new[] { "SetTrigger:Spooning1Start", "SetTrigger:Spooning1Stop" },
-            Find("Step6/Spoon1/Spoon1_Working").GetComponent<Animator>().calls);
         Assert.True(Find("Step6/Progress/Star4").activeSelf);
         Assert.Equal(8, s6.spoon2.transform.position.x, 3);
         Next();

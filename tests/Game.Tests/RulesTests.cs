@@ -81,8 +81,8 @@ public class RulesTests : EngineTest
 
         typeof(IapManager).GetMethod(buy).Invoke(Iap, null);
 
-        Assert.Equal(id, PluginManager.Instance.iapPlugin.LastPurchaseId);
-        Assert.Equal(id == null ? 1 : 0, PluginManager.Instance.iapPlugin.RestoreRequests);
+        Assert.Equal(id != null, Logged("PurchaseById " + id));
+        Assert.Equal(id == null, Logged("RestoreAllPurchases"));
         Assert.Equal((false, false, false, false), (Food, Deco, Shop, Iap.CheckADRights()));
         Assert.Empty(told);
     }
@@ -94,8 +94,8 @@ public class RulesTests : EngineTest
 
         Iap.BuyFoods();
 
-        Assert.Null(PluginManager.Instance.iapPlugin.LastPurchaseId);
-        Assert.Equal("Network is NOT available.", PluginManager.Instance.internalSDk.LastAlert);
+        Assert.False(Logged("PurchaseById"));
+        Assert.True(Logged("alert: Network is NOT available."));
     }
 
     [Fact]

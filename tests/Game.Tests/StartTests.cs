@@ -17,10 +17,10 @@ public class StartTests : EngineTest
         Launch();
 
         Assert.Equal("Home", EngineHost.ActiveScene);
-        Assert.Equal("food0.0_unicornsundeaicecream_home", ModuleManager.Instance.CurrentModule);
+        Assert.True(Logged("EnterModule food0.0_unicornsundeaicecream_home"));
         Assert.True(Logged("The happy pop"));
         Assert.True(Logged("Unicorn Sundae Ice Cream"));
-        Assert.Equal(ADType.Banner_Bottom, PluginManager.Instance.adsPlugin.LastShownAd);
+        Assert.True(Logged("ShowAd Banner_Bottom"));
     }
 
     [Fact]
@@ -32,6 +32,6 @@ public class StartTests : EngineTest
         Launch();
 
         Assert.Equal("Home", EngineHost.ActiveScene);
-        Assert.Null(PluginManager.Instance.adsPlugin.LastShownAd);
+        Assert.False(Logged("ShowAd"));
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Bone2D skeletal animation plugin's Armature component, not the real plugin: no
-// bones; it plays its clips through the object's Animator, which records them.
+// bones; it plays its clips through the object's Animator.
 using UnityEngine;
 
 namespace Bone2D
