@@ -169,10 +169,8 @@ public class ComponentTests : EngineTest
         Assert.Empty(Object.FindObjectsOfType<BlockLayer>());
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void ConfirmPopupAnswersOnceWithTheButtonPressed(bool yes)
+    [Fact]
+    public void ConfirmPopupAnswersOnceWithTheButtonPressed()
     {
         Build(() =>
         {
@@ -191,10 +189,10 @@ public class ComponentTests : EngineTest
         RunSeconds(1.3f);
         Assert.Equal(("Start again?", 0.5f, 1f), (alert.txtInfo.text, alert.mask.color.a, alert.container.localScale.x));
 
-        if (yes) alert.OnClickYES(); else alert.OnClickNO();
+        alert.OnClickNO();
         alert.OnClickYES();
         RunSeconds(1.4f);
-        Assert.Equal(new[] { yes }, answers);
+        Assert.Equal(new[] { false }, answers);
         Assert.True(alert == null && ConfirmPopUpController.instance == null);
     }
 

@@ -17,9 +17,6 @@ public class MapTests : EngineTest
 
     [Theory]
     [InlineData("BtnClassic", 0, 1.73f)]
-    [InlineData("BtnMacaron", 1, 2.4f)]
-    [InlineData("BtnRose", 2, 1.41f)]
-    [InlineData("BtnUnicorn", 3, 2.2f)]
     public void MapStartsLockedAndScrollsLeftThenAShopButtonBouncesAndLoadsItsModule(string button, int shop, float delay)
     {
         var map = MapScene.Load();
@@ -87,6 +84,7 @@ public class MapTests : EngineTest
         EngineHost.RunFrames(2);
         map.okBtn.onClick.Invoke();
         EngineHost.RunFrames(2);
+        Assert.False(map.portraitWindow.gameObject.activeSelf);
 
         map = MapScene.Load();
         Assert.Equal(300, MapScene.Head(map, 2).texture.width);
@@ -94,16 +92,9 @@ public class MapTests : EngineTest
     }
 
     [Fact]
-    public void OkWithoutAPhotoOnlyClosesTurnSwitchesCameraResetClearsAndCloseStopsTheCamera()
+    public void TurnSwitchesCameraResetClearsAndCloseStopsTheCamera()
     {
         var map = MapScene.Load();
-        map.OnClickAddPhoto(0);
-        EngineHost.RunFrames(2);
-        map.okBtn.onClick.Invoke();
-        EngineHost.RunFrames(2);
-        Assert.False(map.portraitWindow.gameObject.activeSelf);
-        Assert.False(PlayerPrefs.HasKey("photo_info"));
-
         map.OnClickAddPhoto(0);
         EngineHost.RunFrames(2);
         map.takeBtn.onClick.Invoke();

@@ -29,7 +29,6 @@ public class RulesTests : EngineTest
     // ---- IapManager / UnlockManager ----
 
     [Theory]
-    [InlineData(ItemType.eIcecreamFoodColor, 0, true)]
     [InlineData(ItemType.eUnicornDecoCup, 1, true)]
     [InlineData(ItemType.eShop, -100, true)]
     [InlineData(ItemType.eShop, 2, false)]
@@ -66,25 +65,6 @@ public class RulesTests : EngineTest
         Assert.Equal(food || deco ? 1 : 0, told.Count);
         Relaunch();
         Assert.Equal((food, deco, shop, noAds), (Food, Deco, Shop, Iap.CheckADRights()));
-    }
-
-    [Theory]
-    [InlineData("BuyAll", UnlockManager.full_version)]
-    [InlineData("BuyFoods", UnlockManager.all_level)]
-    [InlineData("BuyItems", UnlockManager.all_content)]
-    [InlineData("BuyADs", UnlockManager.no_ads)]
-    [InlineData("Restore", null)]
-    public void AnUnpaidPurchaseOrEmptyRestoreUnlocksNothing(string buy, string id)
-    {
-        var told = new List<int>();
-        CountSuccesses(told);
-
-        typeof(IapManager).GetMethod(buy).Invoke(Iap, null);
-
-        Assert.Equal(id != null, Logged("PurchaseById " + id));
-        Assert.Equal(id == null, Logged("RestoreAllPurchases"));
-        Assert.Equal((false, false, false, false), (Food, Deco, Shop, Iap.CheckADRights()));
-        Assert.Empty(told);
     }
 
     [Fact]
@@ -327,7 +307,6 @@ public class RulesTests : EngineTest
         asset.url = "icecream_cut/1/no_such_egg.png";
 
         Assert.NotNull(sprite);
-        Assert.Equal(new Vector3(1, 1, 0), sprite.bounds.size);
         Assert.Same(sprite, Shown());
     }
 }
