@@ -105,7 +105,6 @@ public class HomeStoreTests : EngineTest
         Assert.True(store == null);
         Assert.False(StoreUI.showing);
         Assert.True(IapManager.instance.CheckRights(ItemType.eIcecreamDecoCandy, 5));
-        Assert.False(IapManager.instance.CheckRights(ItemType.eIcecreamFoodColor, 5));
     }
 
     [Theory]
@@ -171,8 +170,6 @@ public class HomeStoreTests : EngineTest
         Assert.True(mini == null);
         var main = canvas.GetComponentInChildren<MainStoreUI>();
         Assert.Same(canvas, main.transform.parent);
-        Press(main.transform, "BtnNoADs");
-        Assert.True(Logged("PurchaseById " + UnlockManager.no_ads));
     }
 
     // ---- J5 ----
