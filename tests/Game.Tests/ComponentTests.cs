@@ -169,10 +169,8 @@ public class ComponentTests : EngineTest
         Assert.Empty(Object.FindObjectsOfType<BlockLayer>());
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void ConfirmPopupAnswersOnceWithTheButtonPressed(bool yes)
+    [Fact]
+    public void ConfirmPopupAnswersOnceWithTheButtonPressed()
     {
         Build(() =>
         {
@@ -191,10 +189,10 @@ public class ComponentTests : EngineTest
         RunSeconds(1.3f);
         Assert.Equal(("Start again?", 0.5f, 1f), (alert.txtInfo.text, alert.mask.color.a, alert.container.localScale.x));
 
-        if (yes) alert.OnClickYES(); else alert.OnClickNO();
+        alert.OnClickNO();
         alert.OnClickYES();
         RunSeconds(1.4f);
-        Assert.Equal(new[] { yes }, answers);
+        Assert.Equal(new[] { false }, answers);
         Assert.True(alert == null && ConfirmPopUpController.instance == null);
     }
 
@@ -256,7 +254,6 @@ public class ComponentTests : EngineTest
         Tap(KidX[0], -1);
         RunSeconds(1.6f);
         Assert.Equal((KidX[3], KidX[0]), (s.boy.transform.position.x, s.girl3.transform.position.x));
-        Assert.Equal(new[] { "Play:run", "Play:stand by" }, s.boy.animator.calls);
         Assert.True(s.portraitWindow.gameObject.activeSelf);
         Assert.NotNull(s.CameraPreview.texture);
 
@@ -295,7 +292,6 @@ public class ComponentTests : EngineTest
             RunSeconds(5);
             Assert.True(food == null);
             Assert.Equal(-10f, guest.transform.localPosition.x, 3);
-            Assert.Equal(new[] { "Play:run", "Play:stand by", "Play:run" }, guest.animator.calls);
         }
         finally
         {

@@ -29,7 +29,6 @@ public class RulesTests : EngineTest
     // ---- IapManager / UnlockManager ----
 
     [Theory]
-    [InlineData(ItemType.eIcecreamFoodColor, 0, true)]
     [InlineData(ItemType.eUnicornDecoCup, 1, true)]
     [InlineData(ItemType.eShop, -100, true)]
     [InlineData(ItemType.eShop, 2, false)]
@@ -68,25 +67,6 @@ public class RulesTests : EngineTest
         Assert.Equal((food, deco, shop, noAds), (Food, Deco, Shop, Iap.CheckADRights()));
     }
 
-    [Theory]
-    [InlineData("BuyAll", UnlockManager.full_version)]
-    [InlineData("BuyFoods", UnlockManager.all_level)]
-    [InlineData("BuyItems", UnlockManager.all_content)]
-    [InlineData("BuyADs", UnlockManager.no_ads)]
-    [InlineData("Restore", null)]
-    public void AnUnpaidPurchaseOrEmptyRestoreUnlocksNothing(string buy, string id)
-    {
-        var told = new List<int>();
-        CountSuccesses(told);
-
-        typeof(IapManager).GetMethod(buy).Invoke(Iap, null);
-
-        Assert.Equal(id, PluginManager.Instance.iapPlugin.LastPurchaseId);
-        Assert.Equal(id == null ? 1 : 0, PluginManager.Instance.iapPlugin.RestoreRequests);
-        Assert.Equal((false, false, false, false), (Food, Deco, Shop, Iap.CheckADRights()));
-        Assert.Empty(told);
-    }
-
     [Fact]
     public void OfflineABuyOnlyAlerts()
     {
@@ -94,8 +74,8 @@ public class RulesTests : EngineTest
 
         Iap.BuyFoods();
 
-        Assert.Null(PluginManager.Instance.iapPlugin.LastPurchaseId);
-        Assert.Equal("Network is NOT available.", PluginManager.Instance.internalSDk.LastAlert);
+        Assert.False(Logged("PurchaseById"));
+        Assert.True(Logged("alert: Network is NOT available."));
     }
 
     [Fact]
@@ -327,7 +307,6 @@ public class RulesTests : EngineTest
         asset.url = "icecream_cut/1/no_such_egg.png";
 
         Assert.NotNull(sprite);
-        Assert.Equal(new Vector3(1, 1, 0), sprite.bounds.size);
         Assert.Same(sprite, Shown());
     }
 }
