@@ -3,11 +3,11 @@ using UnityEngine;
 
 /// <summary>
 /// Who owns which item, and the purchases. An item is owned when it is free (the first two of
-/// each type, and a handle without item: ClickHandle's unset index -100), when its right was set (by a reward video or a
-/// purchase), when the full version was bought, or when the bundle of its type was bought: Food
-/// types come with all_level, Deco types with all_content; the booths (eShop) only with the full
-/// version. Purchases and restores of the game's products are saved through UnlockManager, and
-/// onPurchaseItemsSuccess tells the locked items on screen.
+/// each type, and a handle without item: ClickHandle's unset index -100), when its right was set
+/// (by a reward video or a purchase), when the full version was bought, or when the bundle of its
+/// type was bought: Food types come with all_level, Deco types with all_content; the booths
+/// (eShop) only with the full version. Purchases and restores of the game's products are saved
+/// through UnlockManager, and onPurchaseItemsSuccess tells the locked items on screen.
 /// </summary>
 public class IapManager : MonoBehaviour
 {
