@@ -4,7 +4,9 @@
  * measure how much of it is opaque. Capture saves each target's layer, moves its whole hierarchy,
  * calls Test to pick the rectangle and render, then restores the layers. Test takes the rectangle
  * either from two child markers of m_camereZone or from a fixed-size box centred on this object.
- * The first capture after a reset also rescales every output once, tracked by scaleOnce.
+ * The first capture after a reset also rescales every output not rescaled before, tracked by
+ * scaleOnce and _scaledOutputs. Each capture replaces the texture and sprites of the one before it,
+ * which are destroyed; ClearAllCaptureTarget leaves the last capture to its outputs.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -40,9 +42,12 @@ public class ScreenCaptureRect : MonoBehaviour
 
     /// <summary>
     /// Set after the first capture so outputs are rescaled only once, since each rescale multiplies
-    /// the current scale; ClearAllCaptureTarget clears it so the next capture rescales again.
+    /// the current scale; ClearAllCaptureTarget clears it so the next capture rescales the outputs
+    /// assigned since, while _scaledOutputs keeps an output from being rescaled twice.
     /// </summary>
     bool scaleOnce = false;
+    protected HashSet<Transform> _scaledOutputs = new HashSet<Transform>();
+    protected List<Object> _lastCapture = new List<Object>();
     void Start()
     {
         // The inspector array replaces the working list, so targets added through AddCaptureTarget
@@ -61,6 +66,7 @@ public class ScreenCaptureRect : MonoBehaviour
     public void ClearAllCaptureTarget()
     {
         scaleOnce = false;
+        _lastCapture.Clear();
         _captureList.RemoveAll((Transform) => { return true; });
     }
 
@@ -79,7 +85,7 @@ public class ScreenCaptureRect : MonoBehaviour
         {
             Transform target = _captureList[i];
             _captureListLayer.Add(target.gameObject.layer);
-            setLayer(target, LayerMask.NameToLayer("ScreenShot"));
+            setLayer(target, LayerMask.NameToLayer(screenShotLayer));
         }
         var tex = Test();
         for (int i = 0; i < _captureList.Count; i++)
@@ -183,16 +189,23 @@ public class ScreenCaptureRect : MonoBehaviour
             rect.size = captureSizePixel;
         }
         var tex = CaptureCamera(renderCamera, rect);
+        foreach (var o in _lastCapture)
+        {
+            Destroy(o);
+        }
+        _lastCapture.Clear();
+        _lastCapture.Add(tex);
         if (outPutSprites != null)
         {
             // Sprites use a centred pivot at 100 pixels per unit, the same 100 that appears in the
             // scale factor below.
             var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
-            if (!scaleOnce)
+            _lastCapture.Add(sprite);
+            foreach (var op in outPutSprites)
             {
-                foreach (var op in outPutSprites)
+                op.sprite = sprite;
+                if (!scaleOnce && _scaledOutputs.Add(op.transform))
                 {
-                    op.sprite = sprite;
                     var scale = op.transform.localScale;
                     scale.x *= Native2dScreenUtil.GetScreenWidth() * 100f / Screen.width;
                     scale.y *= Native2dScreenUtil.GetScreenHeight() * 100f / Screen.height;
@@ -204,8 +217,9 @@ public class ScreenCaptureRect : MonoBehaviour
         if (outPutSprite != null)
         {
             var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
+            _lastCapture.Add(sprite);
             outPutSprite.sprite = sprite;
-            if (!scaleOnce)
+            if (!scaleOnce && _scaledOutputs.Add(outPutSprite.transform))
             {
                 var scale = outPutSprite.transform.localScale;
                 scale.x *= Native2dScreenUtil.GetScreenWidth() * 100f / Screen.width;
@@ -215,11 +229,11 @@ public class ScreenCaptureRect : MonoBehaviour
         }
         if (outPutPainters != null)
         {
-            if (!scaleOnce)
+            foreach (var op in outPutPainters)
             {
-                foreach (var op in outPutPainters)
+                op.sourceTexture = tex;
+                if (!scaleOnce && _scaledOutputs.Add(op.transform))
                 {
-                    op.sourceTexture = tex;
                     var scale = op.transform.localScale;
                     scale.x *= Native2dScreenUtil.GetScreenWidth() * 100f / Screen.width;
                     scale.y *= Native2dScreenUtil.GetScreenHeight() * 100f / Screen.height;
@@ -230,7 +244,7 @@ public class ScreenCaptureRect : MonoBehaviour
         if (outPutPainter != null)
         {
             outPutPainter.sourceTexture = tex;
-            if (!scaleOnce)
+            if (!scaleOnce && _scaledOutputs.Add(outPutPainter.transform))
             {
                 var scale = outPutPainter.transform.localScale;
                 scale.x *= Native2dScreenUtil.GetScreenWidth() * 100f / Screen.width;
