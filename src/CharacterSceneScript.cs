@@ -250,8 +250,8 @@ public class CharacterSceneScript : MonoBehaviour
             Vector3 p1Scale = p1.transform.localScale;
             Vector3 p2Scale = p2.transform.localScale;
 
-            p1.transform.DOScale(p1Scale, 1.5f);
-            p2.transform.DOScale(p2Scale, 1.5f);
+            p1.transform.DOScale(p2Scale, 1.5f);
+            p2.transform.DOScale(p1Scale, 1.5f);
 
             Vector3 p1Origin = p1.transform.localPosition;
             Vector3 p2Origin = p2.transform.localPosition;
@@ -330,9 +330,9 @@ public class CharacterSceneScript : MonoBehaviour
     void ShowNextButton()
     {
         Vector2 origin = NextButton.GetComponent<RectTransform>().anchoredPosition;
-        GetComponent<RectTransform>().anchoredPosition = new Vector2(800, origin.y);
+        NextButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(800, origin.y);
         NextButton.gameObject.SetActive(true);
-        GetComponent<RectTransform>().DOAnchorPosX(-99, 0.5f);
+        NextButton.GetComponent<RectTransform>().DOAnchorPosX(-99, 0.5f);
     }
 
     IEnumerator Capture(Rect rect)
