@@ -158,6 +158,7 @@ public class CharacterSceneScript : MonoBehaviour
 
             string path = System.IO.Path.Combine(Application.persistentDataPath, System.Guid.NewGuid()+".jpg");
             System.IO.File.WriteAllBytes(path, bytes);
+            if (System.IO.File.Exists(mPaths[inx])) System.IO.File.Delete(mPaths[inx]);
 
             mPaths[inx] = path;
 

@@ -146,8 +146,8 @@ public class Map : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears each shop button's callback so it no longer calls into this Map; every child has a
-    /// ButtonClickHandle because lockItem added any that were missing.
+    /// Clears each shop button's callback and the gesture callbacks so they no longer call into this
+    /// Map; every child has a ButtonClickHandle because lockItem added any that were missing.
     /// </summary>
     private void OnDestroy()
     {
@@ -158,6 +158,9 @@ public class Map : MonoBehaviour {
             var ct = itemTransform.transform.GetComponent<ButtonClickHandle>();
             ct.onClick = null;
         }
+        GlobalTouch.OnRotate = GlobalTouch.OnZoom = null;
+        GlobalTouch.OnMove = null;
+        GlobalTouch.OnSingleTouchUp = null;
     }
 
     /// <summary>
@@ -303,6 +306,7 @@ public class Map : MonoBehaviour {
             var fileName = Guid.NewGuid() + ".jpg";
             var path = System.IO.Path.Combine(Application.persistentDataPath, fileName);
             System.IO.File.WriteAllBytes(path, bytes);
+            if (System.IO.File.Exists(mPaths[inx])) System.IO.File.Delete(mPaths[inx]);
             mPaths[inx] = path;
             string str = string.Join( ",", mPaths );
             Debug.Log("path set:" + str);
@@ -486,6 +490,7 @@ public class Map : MonoBehaviour {
         portraitImage.transform.rotation = Quaternion.Euler( Vector3.zero );
         portraitImage.transform.localPosition = new Vector3( 0,57,0 );
         PhotoPreview.color = Color.clear;
+        if (isSetContent) Destroy(PhotoPreview.texture);
         PhotoPreview.texture = null;
         isSetContent = false;
         GlobalTouch.Instance.SetEnable(false);
@@ -602,6 +607,7 @@ public class Map : MonoBehaviour {
     void SetPortraitPreview(Texture2D tex,RawImage image ) {
         isSetContent = true;
         portraitImage.color = Color.clear;
+        Destroy(image.texture);
         image.texture = tex;
     }
 
