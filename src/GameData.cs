@@ -224,12 +224,12 @@ public class GameData {
 
     public void setSupriseEffectInfo(SupriseEffectInfo info, int index) {
         Debug.Log("setSupriseEffectInfo.pos: " + info.pos);
-        PlayerPrefs.SetString(supriseHeadPosKey, info.pos.ToString());
-        PlayerPrefs.SetString(supriseHeadScaleKey, info.scale.ToString());
-        PlayerPrefs.SetString(supriseHeadRotateKey, info.rotate.ToString());
-        PlayerPrefs.SetString(supriseHeadPathKey, info.customHeadPath);
-        PlayerPrefs.SetString(supriseEffectPathKey, info.effectPath);
-        PlayerPrefs.SetString(supriseOriEffectPathKey, info.oriEffectPath);
+        PlayerPrefs.SetString(supriseHeadPosKey + index, info.pos.ToString("R"));
+        PlayerPrefs.SetString(supriseHeadScaleKey + index, info.scale.ToString("R"));
+        PlayerPrefs.SetString(supriseHeadRotateKey + index, info.rotate.ToString("R"));
+        PlayerPrefs.SetString(supriseHeadPathKey + index, info.customHeadPath);
+        PlayerPrefs.SetString(supriseEffectPathKey + index, info.effectPath);
+        PlayerPrefs.SetString(supriseOriEffectPathKey + index, info.oriEffectPath);
 
         Debug.Log("setSupriseEffectInfo.customHeadPath: " + info.customHeadPath);
 
@@ -247,9 +247,9 @@ public class GameData {
 
         char[] sperater = { ',' };
         string[] xyz = vector3string.Split(sperater);
-        float x = float.Parse(xyz[0]);
-        float y = float.Parse(xyz[1]);
-        float z = float.Parse(xyz[2]);
+        float x = float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture);
+        float y = float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture);
+        float z = float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture);
         Vector3 result = new Vector3(x, y, z);
 
         return result;
@@ -258,14 +258,14 @@ public class GameData {
     public SupriseEffectInfo getSupriseEffectInfo(int index) {
         SupriseEffectInfo supriseEffectInfo = new SupriseEffectInfo();
 
-        supriseEffectInfo.pos = Vector3FromString(PlayerPrefs.GetString(supriseHeadPosKey));
+        supriseEffectInfo.pos = Vector3FromString(PlayerPrefs.GetString(supriseHeadPosKey + index));
         Debug.Log("getSupriseEffectInfo.pos: " + supriseEffectInfo.pos);
 
-        supriseEffectInfo.scale = Vector3FromString(PlayerPrefs.GetString(supriseHeadScaleKey));
-        supriseEffectInfo.rotate = Vector3FromString(PlayerPrefs.GetString(supriseHeadRotateKey));
-        supriseEffectInfo.customHeadPath = PlayerPrefs.GetString(supriseHeadPathKey);
-        supriseEffectInfo.effectPath = PlayerPrefs.GetString(supriseEffectPathKey);
-        supriseEffectInfo.oriEffectPath = PlayerPrefs.GetString(supriseOriEffectPathKey);
+        supriseEffectInfo.scale = Vector3FromString(PlayerPrefs.GetString(supriseHeadScaleKey + index));
+        supriseEffectInfo.rotate = Vector3FromString(PlayerPrefs.GetString(supriseHeadRotateKey + index));
+        supriseEffectInfo.customHeadPath = PlayerPrefs.GetString(supriseHeadPathKey + index);
+        supriseEffectInfo.effectPath = PlayerPrefs.GetString(supriseEffectPathKey + index);
+        supriseEffectInfo.oriEffectPath = PlayerPrefs.GetString(supriseOriEffectPathKey + index);
 
         Debug.Log("getSupriseEffectInfo.customHeadPath: " + supriseEffectInfo.customHeadPath);
 

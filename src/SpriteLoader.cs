@@ -35,7 +35,7 @@ public class SpriteLoader : UnityEngine.Object
         var sr = gameObject.GetComponent<SpriteRenderer>();
         if (sr == null)
         {
-            yield return 0;
+            yield break;
         }
         // The callback runs after the Resources load even when no texture was found.
         if (type == ResourceType.Resources)

@@ -82,6 +82,7 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => Fmt.Join("F2", x, y, z);
+        public string ToString(string format) => Fmt.Join(format, x, y, z);
     }
 
     public struct Vector4 : IEquatable<Vector4>

@@ -58,11 +58,17 @@ public class DataTests : EngineTest
         Assert.Equal(Vector3.zero, Data.getSupriseEffectInfo(0).pos);
         Data.setSupriseEffectInfo(new SupriseEffectInfo
         {
-            pos = new Vector3(1.5f, -2, 0.25f), scale = Vector3.one * 2, rotate = new Vector3(0, 0, 30),
+            pos = new Vector3(1.5f, -2, 0.25f), scale = Vector3.one * 0.015f, rotate = new Vector3(0, 0, 30),
             customHeadPath = Data.getSupriseHeadSavePath(2), effectPath = Data.getSuprisePhotoSavePath(2), oriEffectPath = "ori.png",
         }, 2);
-        var info = Data.getSupriseEffectInfo(2);
-        Assert.Equal((new Vector3(1.5f, -2, 0.25f), Vector3.one * 2, new Vector3(0, 0, 30)), (info.pos, info.scale, info.rotate));
+        Data.setSupriseEffectInfo(new SupriseEffectInfo { customHeadPath = "", effectPath = "", oriEffectPath = "ori3.png" }, 3);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        SupriseEffectInfo info;
+        try { info = Data.getSupriseEffectInfo(2); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal((new Vector3(1.5f, -2, 0.25f), Vector3.one * 0.015f, new Vector3(0, 0, 30)), (info.pos, info.scale, info.rotate));
+        Assert.Equal("ori3.png", Data.getSupriseEffectInfo(3).oriEffectPath);
         Assert.Equal((Dir + "SupriseHead2.png", Dir + "SuprisePhoto2.png", "ori.png"), (info.customHeadPath, info.effectPath, info.oriEffectPath));
 
         Assert.Equal(GameData.FlashlightState.eOff, Data.getFlashLightState());
@@ -100,6 +106,7 @@ public class DataTests : EngineTest
         page.StartCoroutine(LoadTexture(ResourceType.StreamingAssets, "Image/photo.png", page.gameObject, () => told++));
         page.StartCoroutine(LoadTexture(ResourceType.Resources, "Image/none", (Texture2D t) => texture = t));
         page.StartCoroutine(LoadTexture(ResourceType.Resources, Sprinkles + "/sprinkles1_2", page.gameObject, () => told++));
+        page.StartCoroutine(LoadTexture(ResourceType.Resources, Sprinkles + "/sprinkles1_2", image.gameObject, () => told++));
         Assert.Equal(1, told);
         Frame();
 
