@@ -106,7 +106,7 @@ public class DragAndScale : MonoBehaviour
             }
 
             lastPosition = Input.mousePosition;
-            RaycastHit2D hiCollider2d = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+            RaycastHit2D hiCollider2d = Physics2D.Raycast(renderCamera.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
             if(hiCollider2d.collider != null)
             {
                 Selected(hiCollider2d.collider.transform);

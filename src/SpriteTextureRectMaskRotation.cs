@@ -100,9 +100,8 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 				m_rect.y = GetMaxY(ary_vectices);
 				m_rect.w = GetMinY(ary_vectices);
 			}
-			m_rect.w = ary_vectices[1].y;
 
-			m_rect.z = tarMat.MultiplyPoint3x4 (new Vector3 (textureSize.x + textureSize.width*2, 0.0f, 0.0f)).x;
+			m_rect.z = GetMaxX(ary_vectices);
 			
 			// Null entries are skipped; the values go onto Material objects, so every renderer
 			// sharing one of them clips the same way.
@@ -119,7 +118,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 
 	private float GetMaxX(Vector3[] pVector)
 	{ 
-		float fMax = 0.0f;
+		float fMax = pVector[0].x;
 		for (int i = 0; i < pVector.Length; i++)
 		{
 			if(pVector[i].x > fMax)

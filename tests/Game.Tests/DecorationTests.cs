@@ -45,6 +45,19 @@ public class DecorationTests : EngineTest
         Pointer(3, 1);
         Pointer(5, 1);
         Assert.True(sticker == null);
+
+        // A decorating camera other than the main one picks what it shows under the pointer.
+        DragAndScale.dragRect = null;
+        Build(() =>
+        {
+            var cam = Camera("DecorationCamera", "Untagged");
+            cam.transform.position = new Vector3(20, 0, -10);
+            new GameObject("Decorations2").AddComponent<DragAndScale>().renderCamera = cam;
+            sticker = Thing("icing2", 20, 0, null, typeof(SpriteRenderer), typeof(BoxCollider2D)).transform;
+        });
+        Pointer(0, 0, false);
+        Pointer(0, 0);
+        Assert.Equal(1.03f, sticker.localScale.x, 3);
     }
 
     // Two touches on the held sticker, `step` px further apart each frame: its scale after each frame.
@@ -211,7 +224,7 @@ public class DecorationTests : EngineTest
         Assert.Equal(OutputScale, capture.outPutSprite.transform.localScale.x, 3);
     }
 
-    // A clip rect's x, y, w and, when given, z (_ClipRect2's z comes from the texture rect and is left alone).
+    // A clip rect's x, y, w and, when given, z.
     static void Clip(Material mat, string name, float x, float y, float w, float z = float.NaN)
     {
         var v = mat.GetVector(name);
@@ -242,7 +255,7 @@ public class DecorationTests : EngineTest
         var mat = MaskMaterial();
         var tweener = Mask<SpriteMaskTweener>(mat, 0, 2, new Rect(0, 0, 1, 0));
         Clip(mat, "_ClipRect", 3, 4, 6, 5);
-        Clip(mat, "_ClipRect2", 3, 4, 4);
+        Clip(mat, "_ClipRect2", 3, 4, 4, 5);
 
         bool done = false;
         tweener.OnComplete.AddListener(() => done = true);
@@ -256,14 +269,14 @@ public class DecorationTests : EngineTest
         Clip(mat, "_ClipRect2", 3, 4, 6);
     }
 
-    // A turned mask below the origin with a negative height: _ClipRect2's y is its top corner.
+    // A turned mask below the origin with a negative height: _ClipRect2's y is its top corner, w its bottom one.
     [Fact]
     public void MaskBelowTheOriginWithANegativeHeightClipsFromItsTop()
     {
         var mat = MaskMaterial();
         Mask<SpriteMaskTweener>(mat, -20, 1, new Rect(0, 0, 1, -1.5f)).transform.position = new Vector3(-1, -2);
         Frame();
-        Clip(mat, "_ClipRect2", -1.51303f, -2, -3.40954f);
+        Clip(mat, "_ClipRect2", -1.51303f, -2, -3.75156f, -0.06031f);
     }
 
     [Fact]
@@ -272,7 +285,7 @@ public class DecorationTests : EngineTest
         var mat = MaskMaterial();
         var tweener = Mask<SpriteTextureRectMaskTweener>(mat, 90, 1, new Rect(0, 0, 1, 2));
         Clip(mat, "_ClipRect", 3, 4, 5, 2);
-        Clip(mat, "_ClipRect2", 1, 4, 4);
+        Clip(mat, "_ClipRect2", 1, 4, 5, 3);
 
         bool done = false;
         tweener.OnComplete.AddListener(() => done = true);
