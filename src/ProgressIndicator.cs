@@ -65,6 +65,7 @@ public class ProgressIndicator : MonoBehaviour
     {
         m_currentProgressKey = key;
         progress.fillAmount = percent;
+        m_tempAddPercent = 0;
     }
 
     void addProgressKey(string key)

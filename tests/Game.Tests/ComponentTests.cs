@@ -119,6 +119,14 @@ public class ComponentTests : EngineTest
         Set("pour", 0.5f);
         RunFrames(5);
         Assert.Equal(0f, bar.progress.fillAmount);
+
+        Show("pour");
+        Show("stir");
+        Set("stir", 0.5f);
+        RunFrames(10);
+        Set("pour", 0.2f);
+        RunFrames(10);
+        Assert.Equal(0.2f, bar.progress.fillAmount, 3);
     }
 
     [Fact]
