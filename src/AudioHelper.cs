@@ -12,8 +12,8 @@ public class AudioHelper
 		if (c != null)
 		{
 			time = c.length;
+			Resources.UnloadAsset(c);
 		}
-		Resources.UnloadAsset(c);
 		return time;
 	}
 }

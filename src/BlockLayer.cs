@@ -5,6 +5,9 @@ public class BlockLayer : MonoBehaviour {
     void Awake() {
         blocks.Add(this);
     }
+    void OnDestroy() {
+        blocks.Remove(this);
+    }
     public static void Show(string name = "Prefabs/BlockLayer2") {
         Object.Instantiate(Resources.Load<BlockLayer>(name));
     }

@@ -87,7 +87,7 @@ public class GameUIController : MonoBehaviour
     {
         m_HandTipQue.Kill(false);
         handTip.gameObject.SetActive(true);
-        handTip.GetComponentInChildren<Image>().color = Color.white;
+        handTip.GetComponentInChildren<Image>().color = new Color(1, 1, 1, 0);
         handTip.position = startPos;
         handTip.transform.SetAsLastSibling();
 

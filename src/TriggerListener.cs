@@ -47,12 +47,16 @@ public class TriggerListener : MonoBehaviour {
 	void Start () {
 		// With triggerOnce, listing the same collider twice makes Dictionary.Add throw here, and
 		// addCollider throws the same way for a collider already listed.
+		var added = m_targetListenColliders;
 		m_targetListenColliders = targetListenColliders.ToList ();
 
 		if (triggerOnce) {
 			foreach (var c in m_targetListenColliders) {
 				triggerStatus.Add (c, false);
 			}
+		}
+		if (added != null) {
+			m_targetListenColliders.AddRange (added);
 		}
 	}
 
@@ -119,6 +123,7 @@ public class TriggerListener : MonoBehaviour {
 	//删除指定碰撞器对象
 	public void removeListenCollider(Collider2D collider){
 		m_targetListenColliders.Remove (collider);
+		triggerStatus.Remove (collider);
 	}
 }
 
