@@ -81,7 +81,7 @@ namespace Module1_UnicornIceCream
             {
                 AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Spoon jam.mp3"));
                 foodInSpoon.SetActive(true);
-                nowTapEat.Spoon(Camera.main.WorldToScreenPoint(spoonPos.transform.localToWorldMatrix.MultiplyPoint(foodInSpoon.transform.position)));
+                nowTapEat.Spoon(Camera.main.WorldToScreenPoint(foodInSpoon.transform.position));
 
             });
 
@@ -114,7 +114,8 @@ namespace Module1_UnicornIceCream
                     backTarget = spoonOriPos;
                 }
 
-                seq.Append(spoon.transform.DOMove(backTarget, 1)).OnComplete(() =>
+                Sequence backSeq = DOTween.Sequence();
+                backSeq.Append(spoon.transform.DOMove(backTarget, 1)).OnComplete(() =>
                 {
                     enableDrag(spoon);
                     if (eatNumber >= maxEatNumber)
@@ -127,8 +128,8 @@ namespace Module1_UnicornIceCream
                     UIManager.instance.UnlockScreen();
                 });
 
-                seq.Append(spoon.transform.DORotate(Vector3.zero, 0));
-                seq.Append(spoon.transform.DOScale(Vector3.one, 0));
+                backSeq.Append(spoon.transform.DORotate(Vector3.zero, 0));
+                backSeq.Append(spoon.transform.DOScale(Vector3.one, 0));
                 foodInSpoon.GetComponent<SpriteRenderer>().color = Color.white;
                 foodInSpoon.SetActive(false);
             });

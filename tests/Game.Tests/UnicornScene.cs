@@ -312,6 +312,6 @@ public sealed class Unicorn
     {
         var spoon = Find("StepEat/spoon").gameObject;
         Drag(spoon, spoon.transform.position + Vector3.left);
-        Wait(6.2f);
+        Wait(6.6f);
     }
 }
