@@ -171,6 +171,7 @@ namespace Module2_RoseIceCream
 		void spooning1()
 		{
 			//执行搅拌效果
+			spoon1.GetComponent<SpriteTouch>().enabled = false;
 			((SpriteRenderer)spoon1.GetComponent<SpriteRenderer>()).enabled = false;
 			spoon1.transform.Find("Spoon1_Working").gameObject.SetActive (true);
 			spoon1.GetComponentInChildren<Animator> ().SetTrigger ("Spooning1Start");
@@ -192,6 +193,7 @@ namespace Module2_RoseIceCream
 		void spooning2()
 		{
 			//执行搅拌效果
+			spoon2.GetComponent<SpriteTouch>().enabled = false;
 			spoon2.GetComponent<EllipseLinearAction>().enabled = true;
 
 			Sequence mySequence = DOTween.Sequence();

@@ -40,6 +40,7 @@ namespace Module4_MacornIceCream {
         }
         private void turnOnSpoon1()
         {
+            if (working) return;
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Press keyboard.mp3"));
             working = true;
             spoon1.transform.Find("TurnButton").GetComponent<DynamicAsset>().url = "macorn_ice_cream/step1/off.png";

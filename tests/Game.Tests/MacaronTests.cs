@@ -64,7 +64,12 @@ public class MacaronTests : EngineTest
         var s1 = Step<M.Step1>();
         foreach (var egg in new[] { s1.egg1, s1.egg2, s1.egg3 }) { Drag(egg, new Vector3(0, 1)); Tap(egg); }
         Next();
-        Tap(Step<M.Step2>().TurnButton);
+        var s2 = Step<M.Step2>();
+        Tap(s2.TurnButton);
+        EngineHost.RunSeconds(4);
+        Tap(s2.TurnButton); // pressed again while it mixes
+        EngineHost.RunSeconds(3.5f);
+        Assert.Equal("macorn_ice_cream/step1/bowl_egg3.png", s2.mixtureInBowl.GetComponent<DynamicAsset>().url);
         Next();
         Drag(Step<M.Step3>().scoop, new Vector3(0, 2));
         Tap(Step<M.Step3>().griddle);

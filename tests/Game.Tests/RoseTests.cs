@@ -8,16 +8,16 @@ using static RoseScene;
 // -> StepEat; Step9 decorates when activated.
 public class RoseTests : EngineTest
 {
-    // What the user does, each after waiting the given seconds: drags (dropped in place) and taps on the tools,
-    // "Next" on the overlay's button, flavour "1" tapped into the cone ten times (the first tap, on its lock, is
-    // answered by a reward).
+    // What the user does, each after waiting the given seconds: drags (dropped in place) and taps on the tools (the
+    // stirring spoon tapped again while it stirs), "Next" on the overlay's button, flavour "1" tapped into the cone
+    // ten times (the first tap, on its lock, is answered by a reward).
     static readonly (string what, float wait)[] Run = new (string, float)[]
     {
         ("Step1/SugarSpoon", 1.5f), ("Step1/Egg1", 5), ("Step1/Egg2", 6.5f),
         ("Step2/Scoop", 11), ("Step2/Griddle", 5.5f),
         ("Step3/Water", 10.5f), ("Step3/Water", 2.5f), ("Step3/Butter", 3), ("Step3/Butter", 2.5f), ("Step3/Butter", .1f),
         ("Step3/Butter", .1f), ("Step3/Butter", .1f), ("Step3/Salt", .1f),
-        ("Step4/Spoon1", 8), ("Step4/Spoon1", 2.5f), ("Next", 17),
+        ("Step4/Spoon1", 8), ("Step4/Spoon1", 2.5f), ("Step4/Spoon1", 10), ("Next", 7),
         ("Step6/Spoon", 2.5f), ("Step6/Spoon", 4.5f), ("Step6/MachineStartBtn", 4.5f), ("Next", 12),
         ("Step7/RollTool", 2.5f), ("Step7/RollTool", 2.5f), ("Next", 2.6f),
     }.Concat(Enumerable.Repeat(("Step8/Canvas/Items/1", 3.2f), 10)).Append(("Next", 4f)).ToArray();
@@ -58,6 +58,7 @@ public class RoseTests : EngineTest
 
         Assert.Equal(new[] { "2 from: Step1", "3 from: Step2", "4 from: Step3", "6 from: Step4", "7 from: Step6", "8 from: Step7", "Eat from: Step8" },
             EngineHost.Log.Where(l => l.StartsWith("goStep")).Select(l => l.Substring(9)));
+        Assert.Single(EngineHost.Log, l => l.Contains("Keep stirring until its nice and smooth"));
         Assert.True(Step("StepEat").gameObject.activeInHierarchy);
         Assert.False(Step("Step8").gameObject.activeSelf);
         Assert.Equal("rose_ice_cream/step2/3/rose1/10.png", Step("Step8/Food/IceCreams/IceCream10").GetComponent<DynamicAsset>().url);
