@@ -130,7 +130,7 @@ public class Step8_7 : StepBase
 	public void OnColorBtnAction(GameObject colorBtnObj){
 		UIManager.instance.LockScreen ();
 		colorBtnObj.SetActive (false);
-		string[] voices = { "Wow! You are very talented!", "Nice.mp3", "Good job.mp3", "Great choice.mp3" };
+		string[] voices = { "Wow you are very talented.mp3", "Nice.mp3", "Good job.mp3", "Great choice.mp3" };
 		AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetVoiceOverPath(voices));
 		int idx = int.Parse (colorBtnObj.name);
 		colorIndex = idx;

@@ -191,8 +191,8 @@ public class StepBase : MonoBehaviour {
 
     protected void doCompleteScale(Transform tform, Action callBack = null) {
         Sequence s = DOTween.Sequence ();
-        s.Append (tform.DOScale (Vector3.one * 0.1f, 0.7f).SetRelative ()).SetEase (Ease.InSine);
-        s.Append (tform.DOScale (-Vector3.one * 0.1f, 0.7f).SetRelative ()).SetEase (Ease.OutSine);
+        s.Append (tform.DOScale (Vector3.one * 0.1f, 0.7f).SetRelative ().SetEase (Ease.InSine));
+        s.Append (tform.DOScale (-Vector3.one * 0.1f, 0.7f).SetRelative ().SetEase (Ease.OutSine));
         s.OnComplete (delegate () {
             if (callBack != null) {
                 callBack ();

@@ -142,7 +142,7 @@ namespace Module1_UnicornIceCream
                     curBowl.transform.DOMoveX(10, 1);
                     switch (bowlIndex)
                         {
-                            case 0:
+                            case 2:
                                 AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Pouring juice.mp3"));
                                 break;
                             case 1:

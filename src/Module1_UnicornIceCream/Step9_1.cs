@@ -171,9 +171,9 @@ namespace Module1_UnicornIceCream
 
             tweeners.Add(mixture.GetComponent<SpriteRenderer>().DOFade(1, 16f));
             tweeners.Add(fruit.GetComponent<SpriteRenderer>().DOFade(1, 4).OnComplete(
-                () => { fruit.GetComponent<SpriteRenderer>().DOFade(0, 12); }));
+                () => { tweeners.Add(fruit.GetComponent<SpriteRenderer>().DOFade(0, 12)); }));
             tweeners.Add(ice.GetComponent<SpriteRenderer>().DOFade(1, 4).OnComplete(
-                () => { ice.GetComponent<SpriteRenderer>().DOFade(0, 12); }));
+                () => { tweeners.Add(ice.GetComponent<SpriteRenderer>().DOFade(0, 12)); }));
 
             for (int i = 0; i < fruitsColone.transform.childCount; i++)
             {

@@ -50,6 +50,7 @@ namespace Module4_MacornIceCream
 			switch (go.name)
 			{
 				case "MachineTimeBtn":
+					disableTouch(machineTimeBtn);
 					AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Clock wind-up.mp3"), 1, 0);
 					machineTimeBtn.transform.DORotate(new Vector3(0, 0, -180), 1).OnComplete(()=>{
 						AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Ding.mp3"), 1, 0);

@@ -117,6 +117,7 @@ namespace Module4_MacornIceCream
                 {
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Sweet.mp3"));
                     colorInBottle2.SetActive(false);
+                    Destroy(colorInBottle2);
                     colorInBowl2.SetActive(true);
                     colorInBowl2.GetComponent<DynamicAsset>().url = "icecream_cut/13-17/coloring_bowl/" + colorIndex + ".png";
                     colorInBowl2.GetComponent<DynamicAsset>().LoadSprite();
