@@ -607,7 +607,7 @@ public class Map : MonoBehaviour {
     void SetPortraitPreview(Texture2D tex,RawImage image ) {
         isSetContent = true;
         portraitImage.color = Color.clear;
-        Destroy(image.texture);
+        if (image.texture) Destroy(image.texture);
         image.texture = tex;
     }
 
