@@ -308,10 +308,10 @@ public sealed class Unicorn
         Next("StepEat");
     }
 
-    public void Bite()
+    public void Bite(float wait = 6.6f)
     {
         var spoon = Find("StepEat/spoon").gameObject;
         Drag(spoon, spoon.transform.position + Vector3.left);
-        Wait(6.6f);
+        Wait(wait);
     }
 }
