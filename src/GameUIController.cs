@@ -106,7 +106,7 @@ public class GameUIController : MonoBehaviour
     /// </summary>
     public IEnumerator ShowUI(float delay = 0)
     {
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(delay);
         AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1.0f);
         btnStore.DOAnchorPosY(-60, 0.2f).SetEase(Ease.OutBack);
         btnHome.DOAnchorPosY(-60, 0.2f).SetEase(Ease.OutBack).SetDelay(0.1f);
