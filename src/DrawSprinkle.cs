@@ -200,5 +200,6 @@ public class DrawSprinkle : MonoBehaviour
         }
         col = gameObject.AddComponent<PolygonCollider2D>();
         col.isTrigger = false;
+        foreach (var item in dropSprinkles) item.GetComponent<DropItem>().triggerCollider = col;
     }
 }
