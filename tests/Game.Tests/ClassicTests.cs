@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 using static Scenes;
 
-// J10: scene "ClassicIceCream" -> ClassicIceCream.Start, Step1 -> ... -> Step9 -> StepEat; J14: the eat step (TapEat);
-// J15: StepEatFood.OnClickServe -> scene "Serve". Driven with the pointer, the overlay's next button and frames.
+// Scene "ClassicIceCream" -> ClassicIceCream.Start, Step1 -> ... -> Step9 -> StepEat; the eat step (TapEat);
+// serving: StepEatFood.OnClickServe -> scene "Serve". Driven with the pointer, the overlay's next button and frames.
 public class ClassicTests : EngineTest
 {
     readonly ClassicIceCream module;

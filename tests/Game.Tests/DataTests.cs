@@ -9,7 +9,7 @@ using static UnityEngine.EngineHost;
 using static SpriteLoader;
 using static BasePageManager;
 
-// J22 data and loaders: GameData's save slots and settings, AudioPathManager, AudioHelper, SpriteLoader,
+// Data and loaders: GameData's save slots and settings, AudioPathManager, AudioHelper, SpriteLoader,
 // BaseView.StartPreLoad, Extension, Bone2D.AnimEvent. Placeholders: Resources sprinkles1_1/1_2 (100 x 100),
 // StreamingAssets Image/photo.png (100 x 100).
 public class DataTests : EngineTest
@@ -19,7 +19,7 @@ public class DataTests : EngineTest
     const string Sprinkles = "Image/icecream_cut/19/decoration/sprinkles";
 
     [Fact]
-    public void J22_PhotoSlotsRotateThroughTenListedNewestFirst()
+    public void PhotoSlotsRotateThroughTenListedNewestFirst()
     {
         var paths = Enumerable.Range(0, 12).Select(_ => Data.getPhotoSavePath()).ToList();
         Assert.Equal(Dir + "Photo0.png", paths[0]);

@@ -6,7 +6,7 @@ using Xunit;
 using static ToolScene;
 using static UnityEngine.EngineHost;
 
-// J16 decorating tools, J17 screen capture, J21 masks, on the objects a decoration step holds.
+// Decorating tools, screen capture, masks, on the objects a decoration step holds.
 public class DecorationTests : EngineTest
 {
     // The DragRect (600 x 600 px: about -3.9..3.9) that Step9.Start hands to DragAndScale, and the
@@ -28,7 +28,7 @@ public class DecorationTests : EngineTest
     }
 
     [Fact]
-    public void J16_StickerDragsInsideTheDragRectAndIsDeletedOutside()
+    public void StickerDragsInsideTheDragRectAndIsDeletedOutside()
     {
         var sticker = Decorations();
         var render = sticker.GetComponent<SpriteRenderer>();
@@ -112,7 +112,7 @@ public class DecorationTests : EngineTest
     }
 
     [Fact]
-    public void J16_SprinklesDropAndSettleOnTheTreatsCollider()
+    public void SprinklesDropAndSettleOnTheTreatsCollider()
     {
         var draw = Sprinkles();
         draw.displayIndex = 1;
@@ -174,7 +174,7 @@ public class DecorationTests : EngineTest
     const float OutputScale = 1000f / 768; // screen width in units x 100 / screen width in px
 
     [Fact]
-    public void J17_CaptureFeedsTheOutputsAndMeasuresWhatIsLeft()
+    public void CaptureFeedsTheOutputsAndMeasuresWhatIsLeft()
     {
         var capture = Capture(out var ice);
         capture.outPutSprites = new[] { Thing<SpriteRenderer>("NextDisplay2", 0, 0) };
@@ -250,7 +250,7 @@ public class DecorationTests : EngineTest
     static Material MaskMaterial() => new Material(Shader.Find("Custom/SpriteMask"));
 
     [Fact]
-    public void J21_MaskWritesWorldClipRectsTweenerReachesTarget()
+    public void MaskWritesWorldClipRectsTweenerReachesTarget()
     {
         var mat = MaskMaterial();
         var tweener = Mask<SpriteMaskTweener>(mat, 0, 2, new Rect(0, 0, 1, 0));

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static HomeStoreScene;
 
-// J2 Home buttons, J3 main store, J4 mini store, J5 rights and locks, J6 IAP popup, J7 rate-us popup.
+// Home buttons, main store, mini store, rights and locks, IAP popup, rate-us popup.
 public class HomeStoreTests : EngineTest
 {
     public HomeStoreTests() => Prefabs();
@@ -53,7 +53,7 @@ public class HomeStoreTests : EngineTest
         return (handle, press);
     }
 
-    // ---- J2 ----
+    // ---- Home buttons ----
 
     [Fact]
     public void HomeButtonsPlayOpenTheStoreAndRatePopUpAndThePrivacyPage()
@@ -79,7 +79,7 @@ public class HomeStoreTests : EngineTest
         Assert.Equal("Map", EngineHost.ActiveScene);
     }
 
-    // ---- J3 ----
+    // ---- Main store ----
 
     [Fact]
     public void MainStoreButtonsAskBillingAndOnlyASuccessUnlocksAndClosesIt()
@@ -125,7 +125,7 @@ public class HomeStoreTests : EngineTest
         Assert.Equal(button == "BtnRestore", Logged("RestoreAllPurchases"));
     }
 
-    // ---- J4 ----
+    // ---- Mini store ----
 
     [Fact]
     public void LockedDecorationOpensTheMiniStoreAndAWatchedRewardUnlocksAndRunsIt()
@@ -172,7 +172,7 @@ public class HomeStoreTests : EngineTest
         Assert.Same(canvas, main.transform.parent);
     }
 
-    // ---- J5 ----
+    // ---- Rights and locks ----
 
     [Theory]
     [InlineData("Button", 5)]
@@ -224,7 +224,7 @@ public class HomeStoreTests : EngineTest
         Assert.Null(layer.Find("ShopLock(Clone)/[LOCK]"));
     }
 
-    // ---- J6 ----
+    // ---- IAP popup ----
 
     [Fact]
     public void IapPopUpAsksBillingForEachProductUnlocksNothingUnpaidAndGreysWhatIsOwned()
@@ -283,7 +283,7 @@ public class HomeStoreTests : EngineTest
         Assert.False(Logged("PurchaseById") || Logged("RestoreAllPurchases"));
     }
 
-    // ---- J7 ----
+    // ---- Rate-us popup ----
 
     [Fact]
     public void RateUsSavesTheRatingAsksTheStoreAndCloses()

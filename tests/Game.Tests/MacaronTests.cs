@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Scenes;
 
-// J13: scene "MacaronIceCreamSandwich" -> MacaronIceCreamSandwich.Start, Step1 -> ... -> Step16 -> StepEat, driven
+// Scene "MacaronIceCreamSandwich" -> MacaronIceCreamSandwich.Start, Step1 -> ... -> Step16 -> StepEat, driven
 // with the pointer, the overlay's next button and frames.
 public class MacaronTests : EngineTest
 {

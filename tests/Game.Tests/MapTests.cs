@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J8: scene "Map" -> Map.Start -> shop buttons; J9: Map's face photo; J7's rate prompt from Map.Start.
+// Scene "Map" -> Map.Start -> shop buttons; Map's face photo; the rate prompt from Map.Start.
 public class MapTests : EngineTest
 {
     public MapTests() => MapScene.Register();

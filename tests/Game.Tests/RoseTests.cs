@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static RoseScene;
 
-// J12: scene "RoseIceCream" -> RoseIceCream.Start (Module2_RoseIceCream): Step1 -> 2 -> 3 -> 4 -> 6 -> 7 -> 8 (captures)
+// Scene "RoseIceCream" -> RoseIceCream.Start (Module2_RoseIceCream): Step1 -> 2 -> 3 -> 4 -> 6 -> 7 -> 8 (captures)
 // -> StepEat; Step9 decorates when activated.
 public class RoseTests : EngineTest
 {

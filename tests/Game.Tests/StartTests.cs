@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J1: LaunchScene -> UIManager.OpenHomeScene(5, true, true) -> scene "Home" -> Home.Start.
+// LaunchScene -> UIManager.OpenHomeScene(5, true, true) -> scene "Home" -> Home.Start.
 public class StartTests : EngineTest
 {
     static void Launch()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J11 (scene "UnicornSundaeIceCream") and J14 for its spoon-eating step.
+// Scene "UnicornSundaeIceCream" and its spoon-eating step.
 public class UnicornTests : EngineTest
 {
     [Fact]
