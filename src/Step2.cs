@@ -107,7 +107,7 @@ public class Step2 : StepBase
 		flourInGriddle.GetComponent<SpriteRenderer>().color = new Color(1,1,1,0);
 		flourOutGriddle.SetActive(false);
 
-		griddle.transform.DOMoveX(10, 1).OnComplete(() => 
+		griddle.transform.DOMoveX(exitPositionX, exitTime).OnComplete(() => 
 		{
 			goStep(3);
 		});

@@ -133,7 +133,7 @@ public class Step3 : StepBase
 						{
 							water.GetComponent<DynamicAsset>().url = "icecream_cut/3/water0.png";
 
-							water.transform.DOMoveX(10, 1);
+							water.transform.DOMoveX(exitPositionX, exitTime);
 							waterInBottle.SetActive(false);
 							waterInBowl.SetActive(true);
 
@@ -192,7 +192,7 @@ public class Step3 : StepBase
 									.AppendCallback(() => {
 										AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Delicious.mp3"), 1f, 0);
 										salt.transform.DORotate(new Vector3(0, 0, 0), 0);
-										salt.transform.DOMoveX(10, 1).OnComplete(()=> 
+										salt.transform.DOMoveX(exitPositionX, exitTime).OnComplete(()=> 
 										{
 											goStep(4);
 										});

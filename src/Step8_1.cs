@@ -186,7 +186,7 @@ public class Step8_1 : StepBase
         seq.AppendInterval (1f);
         seq.AppendCallback (() => {
             milkBox.transform.DORotate (new Vector3 (0, 0, 0), 0);
-            milkBox.transform.DOMoveX (10.0f, 1.0f);
+            milkBox.transform.DOMoveX (exitPositionX, exitTime);
             milkInBox.SetActive (false);
             milkInBowl.SetActive (true);
 

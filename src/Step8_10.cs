@@ -88,7 +88,7 @@ public class Step8_10 : StepBase
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Fabulous.mp3"));
             spiceInMold.SetActive(true);
             go.transform.rotation = Quaternion.Euler(Vector3.zero);
-            go.transform.DOMoveX(10.0f, 1.0f).OnComplete(() =>
+            go.transform.DOMoveX(exitPositionX, exitTime).OnComplete(() =>
             {
                 showNextButton();
             });
@@ -108,7 +108,7 @@ public class Step8_10 : StepBase
         {
             sprinkleInMold.SetActive(true);
             go.transform.rotation = Quaternion.Euler(Vector3.zero);
-            go.transform.DOMoveX (10.0f, 1.0f);
+            go.transform.DOMoveX (exitPositionX, exitTime);
 
             enableDrag(spiceBox);
             FingerScript.doJumpFinger(finger.transform,

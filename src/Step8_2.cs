@@ -124,7 +124,7 @@ public class Step8_2 : StepBase
 		mySequence.AppendCallback (() => {
 			salt.transform.DORotate (new Vector3 (0, 0, 0), 0);
 			AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetVoiceOverPath ("Nice.mp3"));
-			salt.transform.DOMoveX (10, 1f).OnComplete (delegate() {
+			salt.transform.DOMoveX (exitPositionX, exitTime).OnComplete (delegate() {
 				goStep ("8_4");
 			});
 		});

@@ -167,7 +167,7 @@ public class Step8_7 : StepBase
 				colorInBottle.SetActive(false);
 				colorInBottle.transform.position = colorInBottleOriPos;
 				colorBottle.transform.rotation = Quaternion.Euler(Vector3.zero);
-				colorBottle.transform.DOMoveX(10,1.0f).OnComplete(()=>{
+				colorBottle.transform.DOMoveX(exitPositionX, exitTime).OnComplete(()=>{
 					spoonAction();
 				});
 			});
@@ -244,7 +244,7 @@ public class Step8_7 : StepBase
 				AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetSoundPath ("Ding.mp3"));
 				AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetVoiceOverPath("Well done.mp3"));
 				spoon.GetComponent<DynamicAsset>().url = "icecream_cut/13-17/spoon0.png";
-				spoon.transform.DOMoveX (10f, 1.0f);
+				spoon.transform.DOMoveX (exitPositionX, exitTime);
 				curBowl.transform.DOMove (new Vector3 (0, 2.26f, 0), 1f).OnComplete(()=>{
 					if(bowlIndex>= 4){
 						UIManager.instance.UnlockScreen();

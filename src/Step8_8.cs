@@ -178,7 +178,7 @@ public class Step8_8 : StepBase
 				AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetSoundPath ("Pouring sauce.mp3"));
 				mixInBowl.transform.rotation = Quaternion.Euler(Vector3.zero);
 				curBowl.transform.rotation = Quaternion.Euler(Vector3.zero);
-				curBowl.transform.DOMoveX (10, 1.0f);
+				curBowl.transform.DOMoveX (exitPositionX, exitTime);
 				if (bowlIndex <= 3) {
 					bowlAction ();
 				} else {
@@ -284,7 +284,7 @@ public class Step8_8 : StepBase
 					spoon.GetComponent<EllipseLinearAction>().enabled = false;
 				showProgressStar (4);
 				spoon.GetComponent<DynamicAsset>().url = "icecream_cut/13-17/8-5/spoon.png";
-				spoon.transform.DOMoveX (10f, 1.0f);
+				spoon.transform.DOMoveX (exitPositionX, exitTime);
 				showNextButton ();
 				AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetVoiceOverPath("Great.mp3"));
 			});

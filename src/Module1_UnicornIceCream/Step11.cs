@@ -85,7 +85,7 @@ namespace Module1_UnicornIceCream
             });
             sequence.AppendInterval(0.5f);
             sequence.Append(iceBowl.transform.DORotate(Vector3.zero, 0.5f));
-            sequence.Append(iceBowl.transform.DOMoveX(10, 1));
+            sequence.Append(iceBowl.transform.DOMoveX(exitPositionX, exitTime));
             sequence.AppendCallback(() =>
             {
                 showNextButton();

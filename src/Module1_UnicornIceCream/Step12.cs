@@ -94,7 +94,7 @@ namespace Module1_UnicornIceCream
                 icecreamInCup.SetActive(true);
             });
             sequence.Append(scoop.transform.DORotate(Vector3.zero, 0.5f));
-            sequence.Append(scoop.transform.DOMoveX(10, 1));
+            sequence.Append(scoop.transform.DOMoveX(exitPositionX, exitTime));
             sequence.AppendCallback(() =>
             {
                 showNextButton();

@@ -170,7 +170,7 @@ namespace Module1_UnicornIceCream
 						waterInBowl4.SetActive (true);
                         disableTouch(water);
                         waterIndex++;
-                        water.transform.DOMoveX(10, 1.0f);
+                        water.transform.DOMoveX(exitPositionX, exitTime);
                         showNextButton();
 
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Well done.mp3"));

@@ -139,7 +139,7 @@ namespace Module1_UnicornIceCream
                     {
                     mixInBowl.transform.rotation = Quaternion.Euler(Vector3.zero);
                     curBowl.transform.rotation = Quaternion.Euler(Vector3.zero);
-                    curBowl.transform.DOMoveX(10, 1);
+                    curBowl.transform.DOMoveX(exitPositionX, exitTime);
                     switch (bowlIndex)
                         {
                             case 2:

@@ -104,7 +104,7 @@ namespace Module2_RoseIceCream
 			griddle.GetComponent<EllipseLinearAction>().enabled = false;
 			flourInGriddle.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
 
-			griddle.transform.DOMoveX(0+10, 2).OnComplete(delegate() {
+			griddle.transform.DOMoveX(exitPositionX, 2).OnComplete(delegate() {
 				goStep(3);
 			});
 			AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Well done.mp3"));

@@ -123,7 +123,7 @@ namespace Module2_RoseIceCream
 			mySequence.AppendCallback(delegate() {
 
 				water.GetComponent<DynamicAsset>().url = "icecream_cut/3/water0.png";
-				water.transform.DOMoveX(0 + 10, 1);
+				water.transform.DOMoveX(exitPositionX, exitTime);
 				waterInBottle.SetActive(false);
 				waterInBowl.SetActive(true);
 
@@ -177,7 +177,7 @@ namespace Module2_RoseIceCream
 				//加盐过程
 				salt.transform.DORotate(new Vector3(0, 0, 0), 0);
 				saltInBowl.SetActive(true);
-				salt.transform.DOMoveX(0 + 10, 2).OnComplete(delegate() {
+				salt.transform.DOMoveX(exitPositionX, 2).OnComplete(delegate() {
 					goStep(4);
 				});
 			});

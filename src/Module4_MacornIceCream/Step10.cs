@@ -44,7 +44,7 @@ namespace Module4_MacornIceCream {
 				papper.SetActive(false);
 				AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Paper tear.mp3"));
 				AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Fabulous.mp3"));
-				membrane.transform.DOMoveX(10, 1);
+				membrane.transform.DOMoveX(exitPositionX, exitTime);
 				showNextButton();
 			});
 		}

@@ -101,7 +101,7 @@ namespace Module4_MacornIceCream
                     spoon.transform.DOMoveY(littleBowl.transform.position.y + 4f, 1).OnComplete(() =>
                     {
                         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Well done.mp3"), 1, 0);
-                        spoon.transform.DOMoveX(10, 1);
+                        spoon.transform.DOMoveX(exitPositionX, exitTime);
                         showNextButton();
                     });
                 }
@@ -125,7 +125,7 @@ namespace Module4_MacornIceCream
 		void mixInSpoonAction(GameObject pSugarSpoon)
 		{
 			spoon.transform.DOMove(new Vector3(mixInBigBowl.transform.position.x, mixInBigBowl.transform.position.y + 3.0f, 0f), 1).OnComplete(()=>{
-				bowl.transform.DOMoveX(10, 1);
+				bowl.transform.DOMoveX(exitPositionX, exitTime);
 				AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"), 1, 0);
 				littleBowl.transform.DOLocalMoveX(spoon.transform.position.x, 1).OnComplete(()=>{
                     enableDrag(spoon);

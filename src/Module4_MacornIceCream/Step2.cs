@@ -88,7 +88,7 @@ namespace Module4_MacornIceCream {
                 turnOffSpoon1();
 			});
 			mixSeq.AppendInterval (0.5f);
-			mixSeq.Append (spoon1.transform.DOMoveX (10, 1));
+			mixSeq.Append (spoon1.transform.DOMoveX (exitPositionX, exitTime));
 			mixSeq.Append (bowl.transform.DOMove (Vector3.zero, 1));
 			mixSeq.Append(bowl.transform.DOScale(1.5f,0.5f));
 			mixSeq.Append(bowl.transform.DOScale(1f,1f));

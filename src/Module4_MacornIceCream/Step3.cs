@@ -93,7 +93,7 @@ namespace Module4_MacornIceCream {
 			griddle.transform.Find ("GriddleSugar").GetComponent<Particle2DSystem> ().Stop ();
 			griddle.transform.Find ("GriddleSugar").gameObject.SetActive (false);
 			flourInGriddle.GetComponent<SpriteRenderer> ().color = new Color (1, 1, 1, 0);
-			griddle.transform.DOMoveX (10, 1).OnComplete(() => {
+			griddle.transform.DOMoveX (exitPositionX, exitTime).OnComplete(() => {
 				goStep(4);
 			});
             AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath("Well done.mp3"));

@@ -93,7 +93,7 @@ namespace Module4_MacornIceCream
                 almomdsInBowl.SetActive(true);
 
                 go.transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f));
-                go.transform.DOMoveX(10.0f, 1.0f);
+                go.transform.DOMoveX(exitPositionX, exitTime);
 
                 enableDrag(vanillaBox);
 
@@ -120,7 +120,7 @@ namespace Module4_MacornIceCream
                 vanillaInBowl.SetActive(true);
 
                 go.transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f));
-                go.transform.DOMoveX(10.0f, 1.0f);
+                go.transform.DOMoveX(exitPositionX, exitTime);
 
                 enableDrag(creamBowl);
 
@@ -147,7 +147,7 @@ namespace Module4_MacornIceCream
                 creamInLittleBowl.SetActive(false);
 
                 go.transform.rotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f));
-                go.transform.DOMoveX(10.0f, 1.0f);
+                go.transform.DOMoveX(exitPositionX, exitTime);
 
                 showNextButton();
             });

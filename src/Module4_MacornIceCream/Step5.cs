@@ -136,7 +136,7 @@ namespace Module4_MacornIceCream
                     colorInBottle.transform.position = colorInBottleOriPos;
                     colorBottle.transform.rotation = Quaternion.Euler(Vector3.zero);
 
-                    colorBottle.transform.DOMoveX(10.0f, 1.0f).OnComplete(() =>
+                    colorBottle.transform.DOMoveX(exitPositionX, exitTime).OnComplete(() =>
                     {
                         GameObject bottleCap = colorBottle.transform.Find("BottleCap").gameObject;
                         bottleCap.transform.localPosition = Vector3.zero;

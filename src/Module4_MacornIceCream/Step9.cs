@@ -116,7 +116,7 @@ namespace Module4_MacornIceCream
             {
                 mixtureInBowl.SetActive(false);
                 bowl.transform.DORotate(new Vector3(0, 0, 0), 0.2f);
-                bowl.transform.DOMoveX(10, 1).OnComplete(delegate ()
+                bowl.transform.DOMoveX(exitPositionX, exitTime).OnComplete(delegate ()
                 {
                     AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"));
                     tie.transform.DOBlendableMoveBy(new Vector3(-4, 0, 0), 1).OnComplete(delegate ()
