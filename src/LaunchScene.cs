@@ -6,7 +6,7 @@ public class LaunchScene : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
-        UIManager.OpenHomeScene(5, true, true);
+        UIManager.OpenHomeScene(ConstDefine.LOADING_TIME, true, true);
 	}
 	
 	// Update is called once per frame

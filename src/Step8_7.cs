@@ -66,7 +66,7 @@ public class Step8_7 : StepBase
 		}
 		ScheduleManager.Schedule (() => {
 			ScrollRectHelper.instance.ScrollToLeft (scrollRect.GetComponent<RectTransform> (), itemsParent.GetComponent<RectTransform> (), 1.5f);
-		}, 0f);
+		}, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE);
 
 	}
 

@@ -257,7 +257,7 @@ public class Step8_8 : StepBase
 			float mixTime = 16f;
 			for (int i = 0; i < 4; i++) {
 				GameObject bowlImg = mixInBowls [i];
-				bowlImg.GetComponent<SpriteRenderer>().DOFade (0, 16f);
+				bowlImg.GetComponent<SpriteRenderer>().DOFade (0, mixTime);
 			}
 			mixInMold.SetActive (true);
 			mixInMold.GetComponent<SpriteRenderer> ().DOFade (0, 0);

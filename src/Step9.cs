@@ -116,7 +116,7 @@ public class Step9 : StepBase {
     void ScrollItems () {
         ScheduleManager.Schedule (() => {
             ScrollRectHelper.instance.ScrollToLeft (scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>(), 1.5f);
-        }, 0);
+        }, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE);
     }
 
     void SetItemType(string pSortName) {

@@ -45,14 +45,14 @@ namespace Module1_UnicornIceCream
 
         //初始时滑动到最左边
         void ScrollItems() {
-            // Scrolls the item strip to its left edge, passing 1.5 to the helper and 0 as the
-            // schedule delay.
+            // Scrolls the item strip to its left edge, passing 1.5 to the helper and the play scene's
+            // scroll delay (none) as the schedule delay.
             UnityEngine.Events.UnityAction action = () =>
             {
                 ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(),
                     itemsParent.GetComponent<RectTransform>(), 1.5f);
             };
-            ScheduleManager.Schedule(action, 0);
+            ScheduleManager.Schedule(action, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE);
         }
 
         //选择物品

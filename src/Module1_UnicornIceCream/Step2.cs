@@ -115,7 +115,7 @@ namespace Module1_UnicornIceCream
 		{
 			ScheduleManager.Schedule (delegate {
 				ScrollRectHelper.instance.ScrollToLeft (scrollRect.GetComponent<RectTransform> (), itemsParent.GetComponent<RectTransform> ());
-			}, 0f, false, 1f);
+			}, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE, false, 1f);
 		}
 
 		private void ShowItems ()

@@ -46,7 +46,7 @@ namespace Module1_UnicornIceCream
         {
             ScheduleManager.Schedule (() => {
                 ScrollRectHelper.instance.ScrollToLeft (scrollRect.GetComponent<RectTransform> (), itemsParent.GetComponent<RectTransform> (), 1.5f);
-            }, 0);
+            }, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE);
         }
 
         private void ShowItems(string pSortName)

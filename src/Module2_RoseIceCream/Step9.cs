@@ -44,7 +44,7 @@ namespace Module2_RoseIceCream
             ScheduleManager.Schedule(() =>
             {
                 ScrollRectHelper.instance.ScrollToLeft(this.scrollRect.GetComponent<RectTransform>(), this.itemsParent.GetComponent<RectTransform>(), 1.5f);
-            }, 0.0f);
+            }, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE);
         }
 
         void ShowItems(string pSortName)

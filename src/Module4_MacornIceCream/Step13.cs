@@ -34,7 +34,7 @@ namespace Module4_MacornIceCream
             ScheduleManager.Schedule(() =>
             {
                 ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>(), 1.5f);
-            }, 0);
+            }, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE);
         }
 
         void ShowItems(string pSortName)

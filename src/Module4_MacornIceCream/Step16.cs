@@ -94,7 +94,7 @@ namespace Module4_MacornIceCream
             ScheduleManager.Schedule(() =>
             {
                 ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>(), 1.5f);
-            }, 0f, false, 1);
+            }, ConstDefine.SCROLL_DELAY_TIME_IN_PLAY_SCENE, false, 1);
         }
 
         private void SetItemType(string pSortName)
