@@ -67,7 +67,7 @@ public class ConfirmPopUpController : MonoBehaviour
     {
         RectTransform rt = Resources.Load<RectTransform>("ConfirmPopUp");
         if(rt){
-            RectTransform rectTransform = Instantiate(rt) as RectTransform;
+            RectTransform rectTransform = Instantiate(rt);
             rectTransform.SetParent(GameObject.Find("/Canvas").transform);
             rectTransform.localScale = Vector3.one;
             rectTransform.localPosition = Vector3.zero;

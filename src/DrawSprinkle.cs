@@ -111,7 +111,7 @@ public class DrawSprinkle : MonoBehaviour
         // either way, and the container's z.
         for (int i = 0; i < generateCount; i++)
         {
-            Transform sprinkleInstance = Instantiate(dropSprinklePrefab) as Transform;
+            Transform sprinkleInstance = Instantiate(dropSprinklePrefab);
             sprinkleInstance.parent = containerInstance;
 
             Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -160,7 +160,7 @@ public class DrawSprinkle : MonoBehaviour
             Destroy(item.gameObject);
         }
         dropSprinkles.RemoveAll(
-          (Transform Transform) =>
+          (Transform sprinkle) =>
           {
               return true;
           });

@@ -50,7 +50,7 @@ public class MiniStoreUI : StoreUI
 				shoppingPrefab = Resources.Load<GameObject>("Prefabs/MainStore");
 			}
 
-			GameObject uiPrefab = GameObject.Instantiate (shoppingPrefab) as GameObject;
+			GameObject uiPrefab = GameObject.Instantiate (shoppingPrefab);
 			uiPrefab.transform.SetParent(this.transform.parent);
 			uiPrefab.transform.localScale = Vector3.one;
 			// These offsets push each edge 2000 units past the parent, e.g. an 800-unit-wide

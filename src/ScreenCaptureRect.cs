@@ -67,7 +67,7 @@ public class ScreenCaptureRect : MonoBehaviour
     {
         scaleOnce = false;
         _lastCapture.Clear();
-        _captureList.RemoveAll((Transform) => { return true; });
+        _captureList.RemoveAll((capture) => { return true; });
     }
 
     public Texture2D Capture()

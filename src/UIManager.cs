@@ -172,7 +172,7 @@ public class UIManager : MonoBehaviour
             return null;
         }
 
-        GameObject uiPrefab = Instantiate(prefab) as GameObject;
+        GameObject uiPrefab = Instantiate(prefab);
         uiPrefab.transform.SetParent(parent);
         uiPrefab.transform.localScale = Vector3.one;
         RectTransform rectTransform = uiPrefab.GetComponent<RectTransform>();

@@ -72,7 +72,7 @@ namespace Module1_UnicornIceCream
                 Sprite icon = Resources.Load<Sprite>(iconPath);
                 if (icon != null)
                 {
-                    GameObject tempGo = Instantiate(scrollItem.gameObject) as GameObject;
+                    GameObject tempGo = Instantiate(scrollItem.gameObject);
                     Transform tempGoTrans = tempGo.transform;
                     tempGoTrans.SetParent(itemsParent);
                     tempGoTrans.localScale = Vector3.one;

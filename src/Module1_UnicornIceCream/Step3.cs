@@ -60,7 +60,7 @@ namespace Module1_UnicornIceCream
                 string iconFilePath = GetIconSprite(j);
                 if (iconFilePath != null)
                 {
-                    GameObject go = Instantiate(scrollItem.gameObject) as GameObject;
+                    GameObject go = Instantiate(scrollItem.gameObject);
                     Transform goTransform = go.transform;
                     goTransform.SetParent(itemsParent);
                     goTransform.localScale = Vector3.one;

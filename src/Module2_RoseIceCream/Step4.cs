@@ -172,7 +172,7 @@ namespace Module2_RoseIceCream
 		{
 			//执行搅拌效果
 			spoon1.GetComponent<SpriteTouch>().enabled = false;
-			((SpriteRenderer)spoon1.GetComponent<SpriteRenderer>()).enabled = false;
+			spoon1.GetComponent<SpriteRenderer>().enabled = false;
 			spoon1.transform.Find("Spoon1_Working").gameObject.SetActive (true);
 			spoon1.GetComponentInChildren<Animator> ().SetTrigger ("Spooning1Start");
 
@@ -180,7 +180,7 @@ namespace Module2_RoseIceCream
 			mySequence.AppendInterval(16);
 			mySequence.AppendCallback(delegate() {
 				spoon1.GetComponentInChildren<Animator> ().SetTrigger ("Spooning1Stop");
-				((SpriteRenderer)spoon1.GetComponent<SpriteRenderer>()).enabled = true;
+				spoon1.GetComponent<SpriteRenderer>().enabled = true;
 				spoon1.transform.Find("Spoon1_Working").gameObject.SetActive (false);
 
 				//移走

@@ -36,7 +36,7 @@ namespace Module2_RoseIceCream
                     Debug.Log("spoonOriPos: " + spoonOriPos);
                 }
             );
-            spoon.GetComponent<SpriteDrag>().OnEndDragAction += new System.Action<SpriteDrag>(OnDragEndAction);
+            spoon.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 
             _nextButtonClick += nextButtonClick;
         }

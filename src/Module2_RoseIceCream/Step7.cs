@@ -22,7 +22,7 @@ namespace Module2_RoseIceCream
             {
                 enableDrag(rollTool);
             });
-            rollTool.GetComponent<SpriteDrag>().OnEndDragAction += new System.Action<SpriteDrag>(OnDragEndAction);
+            rollTool.GetComponent<SpriteDrag>().OnEndDragAction += OnDragEndAction;
 
             _nextButtonClick += nextButtonClick;
         }

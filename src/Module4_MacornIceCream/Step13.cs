@@ -54,7 +54,7 @@ namespace Module4_MacornIceCream
                 if (mIconSprite != null)
                 {
                     //克隆显示
-                    GameObject childObject = Instantiate(scrollItem.gameObject) as GameObject;
+                    GameObject childObject = Instantiate(scrollItem.gameObject);
 
                     Transform childTransform = childObject.transform;
                     childTransform.SetParent(itemsParent);
