@@ -47,8 +47,7 @@ public class AudioPathManager {
 		// The int overload excludes the upper bound, so index runs from 0 to Length - 1; an empty
 		// array makes the lookup throw.
 		int index = Random.Range(0, filenames.Length);
-		string filename = filenames[index];
-		return filename;
+		return filenames[index];
 	}
 
 	/// <summary>

@@ -231,7 +231,6 @@ public class DragAndScale : MonoBehaviour
         float angle = Vector3.Angle(a, b);
         // 求叉乘
         float sign = Mathf.Sign(Vector3.Dot(up.normalized, Vector3.Cross(a.normalized, b.normalized)));
-        float finalAngle = sign * angle;
-        return finalAngle;
+        return sign * angle;
     }
 }

@@ -104,7 +104,6 @@ public class DrawSprinkle : MonoBehaviour
     void generateDropItem()
     {
         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Shake sprinkles.mp3", true), 1.0f, 0);
-        Transform containerInstance = container;
 
 
         // Every instance takes the pointer's world position, with x shifted at random by up to 0.5
@@ -112,10 +111,10 @@ public class DrawSprinkle : MonoBehaviour
         for (int i = 0; i < generateCount; i++)
         {
             Transform sprinkleInstance = Instantiate(dropSprinklePrefab);
-            sprinkleInstance.parent = containerInstance;
+            sprinkleInstance.parent = container;
 
             Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            point.z = containerInstance.position.z;
+            point.z = container.position.z;
             point.x = UnityEngine.Random.Range(-0.5f, 0.5f) + point.x;
             sprinkleInstance.position = point;
 

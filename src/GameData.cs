@@ -147,8 +147,7 @@ public class GameData {
     }
 
     public string getOriVideoSavePath() {
-        string videoPath = instance.getVideoSaveDir() + getVideoName() + ".avi";
-        return videoPath;
+        return instance.getVideoSaveDir() + getVideoName() + ".avi";
 
     }
 
@@ -250,9 +249,7 @@ public class GameData {
         float x = float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture);
         float y = float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture);
         float z = float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture);
-        Vector3 result = new Vector3(x, y, z);
-
-        return result;
+        return new Vector3(x, y, z);
     }
 
     public SupriseEffectInfo getSupriseEffectInfo(int index) {
@@ -388,8 +385,7 @@ public class GameData {
 
 
     public FlashlightState getFlashLightState() {
-        var state = PlayerPrefs.GetInt(GameData.flashLightOpenedKey,(int)FlashlightState.eOff);
-        return (FlashlightState)state;
+        return (FlashlightState)PlayerPrefs.GetInt(GameData.flashLightOpenedKey,(int)FlashlightState.eOff);
     }
 
     public  void setFlashLightState(FlashlightState state) 

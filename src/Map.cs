@@ -83,7 +83,6 @@ public class Map : MonoBehaviour {
     /// outlive this Map instance.
     /// </summary>
     public static Transform CurrentFood;
-    private static TweenCallback fe;
     private static int m_ServeInx;
 
     private void Start () {
@@ -153,9 +152,8 @@ public class Map : MonoBehaviour {
     {
         foreach (Transform itemTransform in itemsParent.transform)
         {
-            var itemGo = itemTransform.gameObject;
             //去掉点击
-            var ct = itemTransform.transform.GetComponent<ButtonClickHandle>();
+            var ct = itemTransform.GetComponent<ButtonClickHandle>();
             ct.onClick = null;
         }
         GlobalTouch.OnRotate = GlobalTouch.OnZoom = null;
@@ -385,7 +383,6 @@ public class Map : MonoBehaviour {
         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Camera.mp3", true), 1, 0);
         var rect = portraitImage.rectTransform.RectTransformToScreenSpace( Camera.main );
         Debug.Log( rect );
-        rect = new Rect(rect.x,rect.y,rect.width,rect.height);
         StartCoroutine( Capture( rect, PhotoPreview ) );
         PhotoPreview.gameObject.SetActive(true);
 

@@ -51,7 +51,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 				m_TextureRect.z = textureSize.width*transform.lossyScale.x;
 				m_TextureRect.w = textureSize.height*transform.lossyScale.y;
 			} else {
-				Vector3 position = new Vector3 (transform.position.x, transform.position.y, transform.position.z);
+				Vector3 position = transform.position;
 				Matrix4x4 m = Matrix4x4.TRS (position, transform.rotation, transform.lossyScale);
 
 				Vector3 v1 = new Vector3 (textureSize.x,textureSize.y,0.0f);
@@ -67,7 +67,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 			}
 
 			///mask rect
-			Vector3 tarPivot = new Vector3(transform.position.x, transform.position.y, transform.position.z);
+			Vector3 tarPivot = transform.position;
 			Matrix4x4 tarMat = Matrix4x4.TRS (tarPivot, transform.rotation, transform.lossyScale);
 			Vector3 tarV1 = new Vector3(maskSize.x, maskSize.y, 0.0f);
 				tarV1 = tarMat.MultiplyPoint3x4(tarV1);
@@ -173,7 +173,7 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 		Rect rt = maskSize;
 
 		Gizmos.color = Color.red;
-		Vector3 position = new Vector3(transform.position.x, transform.position.y, transform.position.z); 
+		Vector3 position = transform.position; 
 		Matrix4x4 m = Matrix4x4.TRS( position, transform.rotation, transform.lossyScale );
 		Matrix4x4 oldMatrix = Gizmos.matrix;
 		// Multiplying into Gizmos.matrix draws in the object's rotated and scaled space; restoring

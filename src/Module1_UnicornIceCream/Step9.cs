@@ -24,7 +24,6 @@ namespace Module1_UnicornIceCream
         int iceMoldIndex = 3;
 
         bool working;
-        static TweenCallback hc;
 
         // Use this for initialization
         void Start()

@@ -82,10 +82,7 @@ namespace Module2_RoseIceCream
 			spoon1.transform.DOMove(new Vector3(bowl.transform.position.x + 0.7f, bowl.transform.position.y + 1.0f, 0), 2, false).OnComplete(delegate() {
 
 				spoon1.GetComponent<DynamicAsset>().url = "icecream_cut/4-5/1.png";
-				Quaternion quaternion;
-				quaternion = new Quaternion ();
-				quaternion.eulerAngles = Vector3.zero;
-				spoon1.transform.rotation = quaternion;
+				spoon1.transform.rotation = Quaternion.Euler(Vector3.zero);
 
 				spoon1.GetComponent<SpriteTouch>().enabled = true;
 			});
@@ -113,8 +110,7 @@ namespace Module2_RoseIceCream
 			mySequence.AppendCallback(delegate() {
 				for (int i = 0; i < bowl.transform.childCount; i++) {
 
-					GameObject tf = bowl.transform.GetChild (i).gameObject;
-					tf.SetActive(false);
+					bowl.transform.GetChild (i).gameObject.SetActive(false);
 
 				}
 

@@ -138,8 +138,7 @@ namespace Module4_MacornIceCream
         {
             mixInSpoon.SetActive(false);
 
-            GameObject step15Go = goStep("15").gameObject;
-            Step15 step15 = step15Go.GetComponent<Step15>();
+            Step15 step15 = goStep("15").GetComponent<Step15>();
             step15.mixIndex = this.mixIndex;
         }
 	}
