@@ -10,7 +10,7 @@ public class DragAndScale : MonoBehaviour
     private bool dragable;
     private Vector3 posZ = Vector3.zero;
     private Vector3 originPosZ = Vector3.zero;
-    private Vector3 distanceXYZ = Vector3.zero;
+    private Vector3 grabOffset = Vector3.zero;
     public float scaleSensitivity = 100;
     public float dragSensitivity = 10;
     private float distance;
@@ -18,7 +18,7 @@ public class DragAndScale : MonoBehaviour
     public float scaleUnit = .1f;
 
     private Vector3 lastPosition = Vector3.zero;
-    private Vector3[] v4 = new Vector3[4];
+    private Vector3[] corners = new Vector3[4];
     public Camera renderCamera;
 
     public static RectTransform dragRect;
@@ -37,8 +37,8 @@ public class DragAndScale : MonoBehaviour
     private void Selected(Transform selected)
     {
         target = selected;
-        distanceXYZ = renderCamera.ScreenToWorldPoint(Input.mousePosition) - target.position;
-        distanceXYZ.z = 0;
+        grabOffset = renderCamera.ScreenToWorldPoint(Input.mousePosition) - target.position;
+        grabOffset.z = 0;
         originPosZ = target.position;
         originPosZ.x = 0;
         originPosZ.y = 0;
@@ -57,7 +57,7 @@ public class DragAndScale : MonoBehaviour
 
     private void Unselected(Transform selected)
     {
-        distanceXYZ = Vector3.zero;
+        grabOffset = Vector3.zero;
         originPosZ.x = target.position.x;
         originPosZ.y = target.position.y;
         selected.position = originPosZ;
@@ -94,9 +94,9 @@ public class DragAndScale : MonoBehaviour
             Vector3 worldPoint = renderCamera.ScreenToWorldPoint(Input.mousePosition);
             if (dragRect != null)
             {
-                dragRect.GetWorldCorners(v4);
-                if (worldPoint.x > v4[0].x && worldPoint.x < v4[2].x &&
-                    worldPoint.y > v4[0].y && worldPoint.y < v4[2].y)
+                dragRect.GetWorldCorners(corners);
+                if (worldPoint.x > corners[0].x && worldPoint.x < corners[2].x &&
+                    worldPoint.y > corners[0].y && worldPoint.y < corners[2].y)
                 {
                 }
                 else
@@ -106,10 +106,10 @@ public class DragAndScale : MonoBehaviour
             }
 
             lastPosition = Input.mousePosition;
-            RaycastHit2D hiCollider2d = Physics2D.Raycast(renderCamera.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
-            if(hiCollider2d.collider != null)
+            RaycastHit2D hit = Physics2D.Raycast(renderCamera.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+            if(hit.collider != null)
             {
-                Selected(hiCollider2d.collider.transform);
+                Selected(hit.collider.transform);
             }
         }
         if (Input.GetMouseButtonUp(0))
@@ -131,8 +131,8 @@ public class DragAndScale : MonoBehaviour
         {
             if (!dragable)
             {
-                float distanceSq = Vector3.Distance(lastPosition, Input.mousePosition);
-                if (lastPosition.magnitude > 2 && distanceSq > dragSensitivity)
+                float dragDistance = Vector3.Distance(lastPosition, Input.mousePosition);
+                if (lastPosition.magnitude > 2 && dragDistance > dragSensitivity)
                 {
                     dragable = true;
                 }
@@ -147,11 +147,11 @@ public class DragAndScale : MonoBehaviour
                 Vector3 worldPoint = renderCamera.ScreenToWorldPoint(Input.mousePosition);
                 if (dragRect != null)
                 {
-                    dragRect.GetWorldCorners(v4);
-                    if (worldPoint.x > v4[0].x && worldPoint.x < v4[2].x &&
-                        worldPoint.y > v4[0].y && worldPoint.y < v4[2].y)
+                    dragRect.GetWorldCorners(corners);
+                    if (worldPoint.x > corners[0].x && worldPoint.x < corners[2].x &&
+                        worldPoint.y > corners[0].y && worldPoint.y < corners[2].y)
                     {
-                        worldPoint -= distanceXYZ;
+                        worldPoint -= grabOffset;
                         target.position = worldPoint + posZ;
                     }
                     else

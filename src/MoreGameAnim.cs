@@ -39,12 +39,12 @@ public class MoreGameAnim : MonoBehaviour
 
     private bool IsInputHitMoregame()
     {
-        RaycastHit2D[] cols =
+        RaycastHit2D[] hits =
             Physics2D.RaycastAll((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero, 0f, LayerMask.NameToLayer("Everything"));
 
-        foreach (var col in cols)
+        foreach (var hit in hits)
         {
-            if (col && col.collider.gameObject == gameObject)
+            if (hit && hit.collider.gameObject == gameObject)
             {
                 return true;
             }

@@ -25,7 +25,7 @@ public class PressSwitch : MonoBehaviour
 
     private Collider2D m_col;
     private bool m_isDown;
-    private float m_touchTimeDelta;
+    private float m_touchTime;
 
     private void Start()
     {
@@ -46,7 +46,7 @@ public class PressSwitch : MonoBehaviour
                 if (cols != null && cols.Length > 0 && cols[0] == m_col)
                 {
                     m_isDown = true;
-                    m_touchTimeDelta = Time.realtimeSinceStartup;
+                    m_touchTime = Time.realtimeSinceStartup;
 
                     m_onPress.Invoke();
                 }

@@ -2,8 +2,9 @@
  * Captures a screen rectangle of what renderCamera sees while chosen objects are moved onto the
  * "ScreenShot" layer. It then hands the texture to optional sprite and painter outputs and can
  * measure how much of it is opaque. Capture saves each target's layer, moves its whole hierarchy,
- * calls Test to pick the rectangle and render, then restores the layers. Test takes the rectangle
- * either from two child markers of m_camereZone or from a fixed-size box centred on this object.
+ * calls CaptureToOutputs to pick the rectangle and render, then restores the layers.
+ * CaptureToOutputs takes the rectangle either from two child markers of m_camereZone or from a
+ * fixed-size box centred on this object.
  * The first capture after a reset also rescales every output not rescaled before, tracked by
  * scaleOnce and _scaledOutputs. Each capture replaces the texture and sprites of the one before it,
  * which are destroyed; ClearAllCaptureTarget leaves the last capture to its outputs.
@@ -87,7 +88,7 @@ public class ScreenCaptureRect : MonoBehaviour
             _captureListLayer.Add(target.gameObject.layer);
             setLayer(target, LayerMask.NameToLayer(screenShotLayer));
         }
-        var tex = Test();
+        var tex = CaptureToOutputs();
         for (int i = 0; i < _captureList.Count; i++)
         {
             Transform target = _captureList[i];
@@ -158,7 +159,7 @@ public class ScreenCaptureRect : MonoBehaviour
         }
     }
 
-    private Texture2D Test()
+    private Texture2D CaptureToOutputs()
     {
         // captureSize is scaled by 100 into pixels, so the default 0.5 by 0.5 becomes a 50 by 50
         // pixel box.
@@ -271,8 +272,8 @@ public class ScreenCaptureRect : MonoBehaviour
     Texture2D CaptureCamera(Camera camera, Rect rect)
     {
         // 创建一个RenderTexture对象 
-        Rect rect1 = new Rect(0, 0, Screen.width, Screen.height);
-        RenderTexture rt = new RenderTexture((int)rect1.width, (int)rect1.height, 0);
+        Rect screenRect = new Rect(0, 0, Screen.width, Screen.height);
+        RenderTexture rt = new RenderTexture((int)screenRect.width, (int)screenRect.height, 0);
         // 临时设置相关相机的targetTexture为rt, 并手动渲染相关相机
         Graphics.SetRenderTarget(rt);
         GL.Clear(true, true, new Color(1f, 1f, 1f, 0f));

@@ -131,15 +131,15 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 
 	private float GetMinX(Vector3[] pVector)
 	{
-		float fMax = pVector[0].x;
+		float fMin = pVector[0].x;
 		for (int i = 0; i < pVector.Length; i++)
 		{
-			if(pVector[i].x < fMax)
+			if(pVector[i].x < fMin)
 			{
-				fMax = pVector[i].x;
+				fMin = pVector[i].x;
 			}
 		}
-		return fMax;
+		return fMin;
 	}
 
 	private float GetMaxY(Vector3[] pVector)
@@ -157,15 +157,15 @@ public class SpriteTextureRectMaskRotation : MonoBehaviour {
 
 	private float GetMinY(Vector3[] pVector)
 	{
-		float fMax = pVector[0].y;
+		float fMin = pVector[0].y;
 		for (int i = 0; i < pVector.Length; i++)
 		{
-			if(pVector[i].y < fMax)
+			if(pVector[i].y < fMin)
 			{
-				fMax = pVector[i].y;
+				fMin = pVector[i].y;
 			}
 		}
-		return fMax;
+		return fMin;
 	}
 
 	void OnDrawGizmos() {
