@@ -50,18 +50,18 @@ public class MiniStoreUI : StoreUI
 				shoppingPrefab = Resources.Load<GameObject>("Prefabs/MainStore");
 			}
 
-			GameObject uiPrefab = GameObject.Instantiate (shoppingPrefab);
-			uiPrefab.transform.SetParent(this.transform.parent);
-			uiPrefab.transform.localScale = Vector3.one;
+			GameObject mainStore = GameObject.Instantiate (shoppingPrefab);
+			mainStore.transform.SetParent(this.transform.parent);
+			mainStore.transform.localScale = Vector3.one;
 			// These offsets push each edge 2000 units past the parent, e.g. an 800-unit-wide
 			// parent gives a 4800-unit-wide store.
-			uiPrefab.transform.GetComponent<RectTransform>().offsetMin = new Vector2(-2000, -2000);
-			uiPrefab.transform.GetComponent<RectTransform>().offsetMax = new Vector2(2000, 2000);
-			MainStoreUI storeUI = uiPrefab.GetComponent<MainStoreUI>();
+			mainStore.transform.GetComponent<RectTransform>().offsetMin = new Vector2(-2000, -2000);
+			mainStore.transform.GetComponent<RectTransform>().offsetMax = new Vector2(2000, 2000);
+			MainStoreUI storeUI = mainStore.GetComponent<MainStoreUI>();
 			// A prefab without MainStoreUI gets one added, so its buttons are still wired.
 			if (storeUI == null)
 			{
-				uiPrefab.AddComponent<MainStoreUI>();
+				mainStore.AddComponent<MainStoreUI>();
 			}
 
 			DragAndScale.usefull = true;

@@ -40,9 +40,9 @@ public class RateUsPopUp : BasePopUp
         onCloseEvent.AddListener(delegate ()
         {
             var popUp = BasePopUp.Show<ConfirmPopUpController>("Prefabs/ReteUsSecondPopUp");
-            popUp.Show("Your suggestion and comments will be taken into consideration for our next app.", (obj) =>
+            popUp.Show("Your suggestion and comments will be taken into consideration for our next app.", (confirmed) =>
             {
-                if (obj == true)
+                if (confirmed == true)
                 {
                     UnlockManager.instance.SaveRateused();
                     PluginManager.Instance.internalSDk.rateUs();

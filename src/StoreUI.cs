@@ -14,7 +14,7 @@ public class StoreUI : MonoBehaviour {
 	private Button restoreBtn;
 	private Button buyFullBtn;
 	protected Button buyFoodBtn;
-	protected Button ew;
+	protected Button decoBtn;
 
 	 public static  bool showing = false;
 	protected bool showDeco;
@@ -31,13 +31,13 @@ public class StoreUI : MonoBehaviour {
 		restoreBtn = transform.Find("BtnRestore").GetComponent<Button> ();
 		buyFullBtn = transform.Find("BtnBuyFull").GetComponent<Button> ();
         buyFoodBtn = transform.Find("BtnBuyTools").GetComponent<Button> ();
-        ew = transform.Find("BtnBuyDeco").GetComponent<Button> ();
+        decoBtn = transform.Find("BtnBuyDeco").GetComponent<Button> ();
 
 		closeBtn.onClick.AddListener(OnCloseBtn);
 		restoreBtn.onClick.AddListener(OnRestoreBtn);
 		buyFullBtn.onClick.AddListener(OnBuyFullBtn);
         buyFoodBtn.onClick.AddListener(OnBuyFoodsBtn);
-        ew.onClick.AddListener(OnBuyDecoBtn);
+        decoBtn.onClick.AddListener(OnBuyDecoBtn);
 
 		// These subscriptions are the only path from a finished store action back to Close.
 		PluginManager.Instance.OnPurchaseSuccessEvent += OnPurchaseSuccess;
@@ -49,11 +49,11 @@ public class StoreUI : MonoBehaviour {
 
         AudioManager.Instance.PlaySoundEffect("");
 
-        // showDeco must be set before Init runs; then the food button is hidden and ew is shown in
-        // its place.
+        // showDeco must be set before Init runs; then the food button is hidden and decoBtn is shown
+        // in its place.
         if (showDeco) {
             buyFoodBtn.gameObject.SetActive(false);
-            ew.gameObject.SetActive(true);
+            decoBtn.gameObject.SetActive(true);
         } 
 	}
 

@@ -122,15 +122,15 @@ public class UIManager : MonoBehaviour
 
     public static void ShowMainStoreUI(Transform parent)
     {
-        GameObject uiPrefab = CreateStoreUI("Prefabs/MainStore", parent);
-        if (uiPrefab == null)
+        GameObject store = CreateStoreUI("Prefabs/MainStore", parent);
+        if (store == null)
         {
             return;
         }
 
-        if (uiPrefab.GetComponent<MainStoreUI>() == null)
+        if (store.GetComponent<MainStoreUI>() == null)
         {
-            uiPrefab.AddComponent<MainStoreUI>();
+            store.AddComponent<MainStoreUI>();
         }
     }
 
@@ -145,16 +145,16 @@ public class UIManager : MonoBehaviour
             return;
         }
 
-        GameObject uiPrefab = CreateStoreUI("Prefabs/MiniStore", parent);
-        if (uiPrefab == null)
+        GameObject store = CreateStoreUI("Prefabs/MiniStore", parent);
+        if (store == null)
         {
             return;
         }
 
-        MiniStoreUI storeUI = uiPrefab.GetComponent<MiniStoreUI>();
+        MiniStoreUI storeUI = store.GetComponent<MiniStoreUI>();
         if (storeUI == null)
         {
-            storeUI = uiPrefab.AddComponent<MiniStoreUI>();
+            storeUI = store.AddComponent<MiniStoreUI>();
         }
         storeUI.clickHandle = clickHandle;
         if (isDeco)
@@ -172,16 +172,16 @@ public class UIManager : MonoBehaviour
             return null;
         }
 
-        GameObject uiPrefab = Instantiate(prefab);
-        uiPrefab.transform.SetParent(parent);
-        uiPrefab.transform.localScale = Vector3.one;
-        RectTransform rectTransform = uiPrefab.GetComponent<RectTransform>();
+        GameObject store = Instantiate(prefab);
+        store.transform.SetParent(parent);
+        store.transform.localScale = Vector3.one;
+        RectTransform rectTransform = store.GetComponent<RectTransform>();
         if (rectTransform != null)
         {
             rectTransform.offsetMin = new Vector2(-2000, -2000);
             rectTransform.offsetMax = new Vector2(2000, 2000);
         }
-        return uiPrefab;
+        return store;
     }
 
     /// <summary>
