@@ -110,25 +110,25 @@ public class GameData {
         return photoSaveDir;
     }
     public string getVideoSaveDir() {
-        string photoSaveDir = null;
+        string videoSaveDir = null;
         if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor) {
-            photoSaveDir = Application.dataPath.Substring(0, Application.dataPath.Length - 6);
-            photoSaveDir += "/Video/";
+            videoSaveDir = Application.dataPath.Substring(0, Application.dataPath.Length - 6);
+            videoSaveDir += "/Video/";
         } else {
-            photoSaveDir = Application.persistentDataPath + "/Video/";
+            videoSaveDir = Application.persistentDataPath + "/Video/";
         }
-        return photoSaveDir;
+        return videoSaveDir;
     }
 
     public string getVideoDecorationSaveDir() {
-        string photoSaveDir = null;
+        string videoDecorationSaveDir = null;
         if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor) {
-            photoSaveDir = Application.dataPath.Substring(0, Application.dataPath.Length - 6);
-            photoSaveDir += "/VideoDeco/";
+            videoDecorationSaveDir = Application.dataPath.Substring(0, Application.dataPath.Length - 6);
+            videoDecorationSaveDir += "/VideoDeco/";
         } else {
-            photoSaveDir = Application.persistentDataPath + "/VideoDeco/";
+            videoDecorationSaveDir = Application.persistentDataPath + "/VideoDeco/";
         }
-        return photoSaveDir;
+        return videoDecorationSaveDir;
     }
 
     public string generateVideoName() {

@@ -78,9 +78,9 @@ public class Serve : StepBase
     void GiveMoney()
     {
         AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Pick up coins.mp3"));
-        int moneyRound = Random.Range(3, 6);
-        Debug.Log("GiveMoney: " + moneyRound);
-        for (int i = 0; i < moneyRound; i++)
+        int coinCount = Random.Range(3, 6);
+        Debug.Log("GiveMoney: " + coinCount);
+        for (int i = 0; i < coinCount; i++)
         {
             var obj = Instantiate(moneyPrefab);
             obj.name = "Money";
