@@ -113,7 +113,7 @@ public class Step6 : StepBase
         });
     }
 
-    void batterInSpoonAction(GameObject pSugarSpoon)
+    void batterInSpoonAction(GameObject pSpoon)
     {
         if(!batterInMachine1.active)
         {

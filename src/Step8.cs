@@ -30,8 +30,8 @@ public class Step8: StepBase
 
         for (int i = 0; i < 4; i++)
         {
-            string preIName = iceCreamInConeNames[i];
-            string key = "Maked_" + preIName;
+            string iceCreamName = iceCreamInConeNames[i];
+            string key = "Maked_" + iceCreamName;
             PlayerPrefs.SetInt(key, 1);
         }
         checkIceCream();
@@ -107,8 +107,8 @@ public class Step8: StepBase
         for (int i = 0; i < iceCreamList.transform.childCount; i++)
         {
             GameObject icecreamNode = iceCreamList.transform.GetChild(i).gameObject;
-            string preIName = iceCreamInConeNames[i];
-            string key = "Maked_" + preIName;
+            string iceCreamName = iceCreamInConeNames[i];
+            string key = "Maked_" + iceCreamName;
             if (PlayerPrefs.GetInt(key) > 0)
             {
                 Debug.Log("Step8::checkIceCream: " + key);
@@ -131,8 +131,8 @@ public class Step8: StepBase
         Debug.Log("Step8::saveIceCream: " + pIndex);
         if (pIndex >= 0)
         {
-            string preIName = iceCreamInConeNames[makeIndex];
-            string key = "Maked_" + preIName;
+            string iceCreamName = iceCreamInConeNames[makeIndex];
+            string key = "Maked_" + iceCreamName;
             Debug.Log("Step8::saveIceCream: " + key);
             PlayerPrefs.SetInt(key, 1);
         }
@@ -159,8 +159,8 @@ public class Step8: StepBase
         FingerScript.HideFinger(finger);
         int index = int.Parse(go.name) - 1;
         Debug.Log("Step8::iceCreamName: " + iceCreamInConeNames[index]);
-        string preIName = iceCreamInConeNames[index];
-        string key = "Maked_" + preIName;
+        string iceCreamName = iceCreamInConeNames[index];
+        string key = "Maked_" + iceCreamName;
         if (PlayerPrefs.GetInt(key) <= 0)
         {
             goStep("8_1");

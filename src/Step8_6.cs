@@ -93,13 +93,13 @@ public class Step8_6 : StepBase
 	{
 		if (!ingInBowl.active) {
 			AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetSoundPath ("Pouring sauce.mp3"));
-			string[] mixVolumes={
+			string[] voiceOvers={
 				"Wow you are very talented.mp3",
 				"Nice.mp3",
 				"Good job.mp3",
 				"Sweet.mp3"
 			};
-			AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(mixVolumes));
+			AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetVoiceOverPath(voiceOvers));
 			ingInBowl.SetActive (true);
 			mixInSpoon.SetActive(false);
 			mixInSpoon.transform.localPosition=mixInSpoonOriPos;
@@ -114,7 +114,7 @@ public class Step8_6 : StepBase
 		}
 	}
 
-	void mixInSpoonAction (GameObject pSugarSpoon)
+	void mixInSpoonAction (GameObject pSpoon)
 	{
 		if (!mixInLittleBowl1.active) {					
 			ingredientsInSpoonAction (mixInLittleBowl1);

@@ -53,8 +53,8 @@ public class Step8_7 : StepBase
 		AudioManager.Instance.PlaySoundEffect (AudioPathManager.Instance.GetVoiceOverPath("Now add some food coloring.mp3"));
 		int[] icecreamColors = icecreamColor[newIcecreamName];
 		for (int i = 0; i < 12; i++) {
-			GameObject itemParent = itemsParent.Find ((i + 1) + "").gameObject;
-			itemParent.SetActive (false);
+			GameObject item = itemsParent.Find ((i + 1) + "").gameObject;
+			item.SetActive (false);
 		}
 		for (int i = 0; i < icecreamColors.Length; i++) {
 			int idx = icecreamColors [i];

@@ -86,7 +86,7 @@ public class Step9 : StepBase {
                 endCount += 1;
             }
         }
-        float[] scrollableChilds = new float[]{
+        float[] dragRectTops = new float[]{
             -474,
             -417,
             -353,
@@ -94,7 +94,7 @@ public class Step9 : StepBase {
             -203
         };
         RectTransform dragRect = GameObject.Find("Canvas/DragRect").GetComponent<RectTransform>();
-        dragRect.offsetMax = new Vector2(-300, scrollableChilds[endCount - 2]);
+        dragRect.offsetMax = new Vector2(-300, dragRectTops[endCount - 2]);
     }
 
     public void OnSortToggle(Transform toggle) {

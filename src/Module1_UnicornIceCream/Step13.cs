@@ -197,9 +197,9 @@ namespace Module1_UnicornIceCream
 
 		private void showNormalDecoration (string pSortName, int pItemIndex)
 		{
-			GameObject rs = transform.Find ("Food/" + pSortName).gameObject;
-			GameObject newDeco = Instantiate (rs);
-			string url = rs.GetComponent<DynamicAsset> ().url;
+			GameObject template = transform.Find ("Food/" + pSortName).gameObject;
+			GameObject newDeco = Instantiate (template);
+			string url = template.GetComponent<DynamicAsset> ().url;
 			string[] urlSplit = url.Split (new string[]{ "/" }, System.StringSplitOptions.None);
 			string filePath = string.Empty;
 			for (int i = 0; i < urlSplit.Length - 1; i++) {
@@ -210,8 +210,8 @@ namespace Module1_UnicornIceCream
 			newDeco.GetComponent<DynamicAsset> ().url = filePath;
 			newDeco.GetComponent<DynamicAsset> ().LoadSprite ();
 
-			newDeco.transform.parent = rs.transform.parent;
-			newDeco.transform.position = rs.transform.position;
+			newDeco.transform.parent = template.transform.parent;
+			newDeco.transform.position = template.transform.position;
 			newDeco.SetActive (true);
 		}
 

@@ -125,7 +125,7 @@ namespace Module1_UnicornIceCream
 			int showIndex = 0;
 			int lockIndex = 0;
 			while (true) {
-				string iconPath = GetIconSprite (index);
+				string iconPath = GetIconPath (index);
 				if (iconPath != null) {
 					GameObject item = UnityEngine.Object.Instantiate (scrollItem.gameObject);
 					DynamicAsset icon = item.transform.Find ("Icon").GetComponent<DynamicAsset> ();
@@ -306,7 +306,7 @@ namespace Module1_UnicornIceCream
 			});
 		}
 
-		private string GetIconSprite (int index)
+		private string GetIconPath (int index)
 		{
 			if (index >= iceCreamListIcon.Length)
 				return null;

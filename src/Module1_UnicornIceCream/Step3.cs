@@ -57,7 +57,7 @@ namespace Module1_UnicornIceCream
             int index = 0;
             for (int j = 0; j < 10; j++)
             {
-                string iconFilePath = GetIconSprite(j);
+                string iconFilePath = GetIconPath(j);
                 if (iconFilePath != null)
                 {
                     GameObject go = Instantiate(scrollItem.gameObject);
@@ -146,7 +146,7 @@ namespace Module1_UnicornIceCream
             }
         }
 
-        private string GetIconSprite(int index)
+        private string GetIconPath(int index)
         {
             if (index >= 10) {
                 return null;

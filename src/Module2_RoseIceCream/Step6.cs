@@ -100,7 +100,7 @@ namespace Module2_RoseIceCream
             });
         }
 
-        void batterInSpoonAction(GameObject pSugarSpoon)
+        void batterInSpoonAction(GameObject pSpoon)
         {
             if (!batterInMachine1.active)
             {

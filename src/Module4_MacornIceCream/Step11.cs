@@ -17,13 +17,13 @@ namespace Module4_MacornIceCream {
 		private int rollIndex;
 		private int mixColorIndex = 5;
 		private Vector3 mixInSpoonOriPos = Vector3.zero;
-		private Vector3 spoonOriPos = Vector3.zero;
+		private Vector3 bagOriPos = Vector3.zero;
 		// Use this for initialization
 		void Start () {
 			base.Start ();
-			int mci = GetComponentInParent<MacaronIceCreamSandwich>().mixColorIndex;
-			if (mci > 0) {
-				mixColorIndex = mci;
+			int _mixColorIndex = GetComponentInParent<MacaronIceCreamSandwich>().mixColorIndex;
+			if (_mixColorIndex > 0) {
+				mixColorIndex = _mixColorIndex;
 			}
 			ScheduleManager.Schedule(()=>{
 				bag.transform.Find("Water").GetComponent<DynamicAsset>().url = "macorn_ice_cream/step3/2/bag_cream" + mixColorIndex + ".png";
@@ -38,7 +38,7 @@ namespace Module4_MacornIceCream {
 			UIManager.instance.LockScreen(1);
 			AudioManager.Instance.PlaySoundEffect(AudioPathManager.Instance.GetSoundPath("Tools slide in and out.mp3"));
 			bag.transform.DOBlendableMoveBy(new Vector3(-4, 0, 0), 1).OnComplete(()=>{
-				spoonOriPos = bag.transform.position;
+				bagOriPos = bag.transform.position;
 				papperLine.SetActive(true);
 				enableDrag(bag);
 			});
@@ -151,7 +151,7 @@ namespace Module4_MacornIceCream {
 			bag.transform.Find("Water").GetComponent<SpriteTextureRectMaskRotation>().maskSize.height -= 11.08f / 24;
 		}
 
-		private void mixInSpoonAction(GameObject pSugarSpoon) {
+		private void mixInSpoonAction(GameObject pBag) {
 			rollIndex++;
 			switch (rollIndex) {
 			case 1:

@@ -50,8 +50,8 @@ namespace Module4_MacornIceCream
             int j = 0;
             while (true)
             {
-                Sprite mIconSprite = GetIconSprite(sortName, index);
-                if (mIconSprite != null)
+                Sprite iconSprite = GetIconSprite(sortName, index);
+                if (iconSprite != null)
                 {
                     //克隆显示
                     GameObject childObject = Instantiate(scrollItem.gameObject);
@@ -64,7 +64,7 @@ namespace Module4_MacornIceCream
                     childObject.SetActive(true);
 
                     Transform childIcon = childTransform.Find("Icon");
-                    childIcon.GetComponentInChildren<Image>().sprite = mIconSprite;
+                    childIcon.GetComponentInChildren<Image>().sprite = iconSprite;
 
                     ScrollRectItemClickHandle scrollRectItemClick = childObject.transform.GetComponent<ScrollRectItemClickHandle>();
                     if (scrollRectItemClick == null)

@@ -122,7 +122,7 @@ namespace Module4_MacornIceCream
             }
 		}
 
-		void mixInSpoonAction(GameObject pSugarSpoon)
+		void mixInSpoonAction(GameObject pSpoon)
 		{
 			spoon.transform.DOMove(new Vector3(mixInBigBowl.transform.position.x, mixInBigBowl.transform.position.y + 3.0f, 0f), 1).OnComplete(()=>{
 				bowl.transform.DOMoveX(exitPositionX, exitTime);

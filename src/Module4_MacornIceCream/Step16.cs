@@ -226,9 +226,9 @@ namespace Module4_MacornIceCream
 
         private void showNormalDecoration(string pSortName, int pItemIndex)
         {
-            GameObject t = transform.Find("Tool/Decoration/" + pSortName).gameObject;
-            GameObject tt = GameObject.Instantiate(t);
-            string url = t.GetComponent<DynamicAsset>().url;
+            GameObject template = transform.Find("Tool/Decoration/" + pSortName).gameObject;
+            GameObject decoration = GameObject.Instantiate(template);
+            string url = template.GetComponent<DynamicAsset>().url;
             string[] urlSplit = url.Split(new string[] { "/" }, System.StringSplitOptions.None);
             string newUrl = string.Empty;
             for (int i = 0; i < urlSplit.Length - 1; i++)
@@ -236,18 +236,18 @@ namespace Module4_MacornIceCream
                 newUrl = newUrl + urlSplit[i] + "/";
             }
             newUrl = newUrl + pSortName + pItemIndex + ".png";
-            tt.GetComponent<DynamicAsset>().autoLoad = true;
-            tt.GetComponent<DynamicAsset>().url = newUrl;
-            tt.GetComponent<DynamicAsset>().LoadSprite();
-            tt.transform.parent = t.transform.parent;
-            tt.transform.position = t.transform.position;
-            tt.SetActive(true);
+            decoration.GetComponent<DynamicAsset>().autoLoad = true;
+            decoration.GetComponent<DynamicAsset>().url = newUrl;
+            decoration.GetComponent<DynamicAsset>().LoadSprite();
+            decoration.transform.parent = template.transform.parent;
+            decoration.transform.position = template.transform.position;
+            decoration.SetActive(true);
         }
 
         private void showBox(string pSortName, int pItemIndex)
         {
-            GameObject t = transform.Find("Tool/" + pSortName).gameObject;
-            string url = t.GetComponent<DynamicAsset>().url;
+            GameObject box = transform.Find("Tool/" + pSortName).gameObject;
+            string url = box.GetComponent<DynamicAsset>().url;
             string[] urlSplit = url.Split(new string[] { "/" }, System.StringSplitOptions.None);
             string newUrl = string.Empty;
             for (int i = 0; i < urlSplit.Length - 1; i++)
@@ -255,10 +255,10 @@ namespace Module4_MacornIceCream
                 newUrl = newUrl + urlSplit[i] + "/";
             }
             newUrl = newUrl + pSortName + pItemIndex + ".png";
-            t.GetComponent<DynamicAsset>().autoLoad = true;
-            t.GetComponent<DynamicAsset>().url = newUrl;
-            t.GetComponent<DynamicAsset>().LoadSprite();
-            t.SetActive(true);
+            box.GetComponent<DynamicAsset>().autoLoad = true;
+            box.GetComponent<DynamicAsset>().url = newUrl;
+            box.GetComponent<DynamicAsset>().LoadSprite();
+            box.SetActive(true);
         }
 
         private void showDecoration(string pSortName, int pItemIndex)

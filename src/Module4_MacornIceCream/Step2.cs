@@ -75,11 +75,11 @@ namespace Module4_MacornIceCream {
 		private void mix(){
             AudioManager.Instance.PlayMusic(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"), 1, true);
             Sequence mixSeq = DOTween.Sequence ();
-			int pStep = 1;
-			mix (pStep++, mixSeq);
-			mix (pStep++, mixSeq);
-			mix (pStep++, mixSeq);
-			mix (pStep++, mixSeq);
+			int step = 1;
+			mix (step++, mixSeq);
+			mix (step++, mixSeq);
+			mix (step++, mixSeq);
+			mix (step++, mixSeq);
 
 			mixSeq.AppendCallback (() => {
                 AudioManager.Instance.StopMusicByPath(AudioPathManager.Instance.GetSoundPath("Liquid mixing.mp3"));

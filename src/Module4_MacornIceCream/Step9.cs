@@ -23,10 +23,10 @@ namespace Module4_MacornIceCream
         {
             base.Start();
 
-            int i = GetComponentInParent<MacaronIceCreamSandwich>().mixColorIndex;
-            if (i > 0)
+            int _mixColorIndex = GetComponentInParent<MacaronIceCreamSandwich>().mixColorIndex;
+            if (_mixColorIndex > 0)
             {
-                mixColorIndex = i;
+                mixColorIndex = _mixColorIndex;
             }
             mixtureInBowl.GetComponent<DynamicAsset>().url = "macorn_ice_cream/bowl/mixture/mixture" + mixColorIndex + "_4.png";
             waterInBowl.GetComponent<DynamicAsset>().url = "macorn_ice_cream/step3/2/flow/mixture" + mixColorIndex + ".png";
